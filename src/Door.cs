@@ -1,0 +1,121 @@
+using System.Collections.Concurrent;
+using System;
+using System.Text.RegularExpressions;
+
+class Door : KL_Script
+{
+    private PlayerManager playerManager;
+    private IntPtr myLamp = IntPtr.Zero;
+    private Vec3 endPointPosition;
+    private float moveIn = 2;
+    private float moveBack = 2;
+    private float waitTime = 0.1f;
+    string tag;
+    int tagNum;
+    bool victoryRoyale;
+
+    Vec3 playerPos;
+    IntPtr playerEntity;
+    IntPtr camParent;
+    Vec3 doorPosition;
+    private bool goBack;
+
+    private float dtDoorMult = 0.5f;
+    float waitToFindTimer = 0;
+
+    private bool moveDoor;
+
+    SoundPlayer doorSound;
+    private bool done;
+
+    public override void Startup(IntPtr parent)
+    {
+        Parent = parent;
+        EntityGetTag(Parent, out tag);
+        //changing door scale, cause the parent is weird
+        if (tag.Contains("H"))
+        {
+            Vec3 doorScale = new Vec3(5, 1, 1);
+            TransformSetScale(Parent, ref doorScale);
+            SpriteSetTexture(Parent, "h5piece");
+        }
+        else
+        {
+            Vec3 doorScale = new Vec3(1, 5, 1);
+            TransformSetScale(Parent, ref doorScale);
+        }
+
+        TransformGetPosition(Parent, out doorPosition);
+
+        // The door number comes from the first digits in the tag and keys its saved open state, so
+        // two doors with the same number share one save entry; a tag with no digits makes
+        // Int32.Parse throw.
+        string num = Regex.Match(tag, @"\d+").Value;
+        tagNum = Int32.Parse(num);
+
+        waitToFindTimer = waitTime;
+    }
+    public override void LateInit()
+    {
+        KL_Script pManagerScript;
+        EntityGetKLScript(GetEntityByTag("PlayerManager"), out pManagerScript);
+        playerManager = (PlayerManager)pManagerScript;
+
+        playerEntity = playerManager.currentPlayer;
+    }
+
+    public void MoveAnim(IntPtr Entity, Vec3 EndPos, float dt)
+    {
+        Vec3 doorPos;
+        TransformGetPosition(Entity, out doorPos);
+        Vec3 dPos = EndPos;
+        // Passing dt as t moves the door a fraction of the remaining distance per frame, an
+        // ease-out that slows as it nears EndPos.
+        Vec3 newPos = LerpPosition(doorPos, dPos, dt);
+        TransformSetPosition(Entity, ref newPos);
+
+        // The camera shakes on every frame the door moves.
+        CameraShake(5);
+    }
+
+    public Vec3 LerpPosition(Vec3 startPos, Vec3 endPos, float t)
+    {
+        float x = Lerp(startPos.x, endPos.x, t);
+        float y = Lerp(startPos.y, endPos.y, t);
+        float z = Lerp(startPos.z, endPos.z, t);
+        return new Vec3(x, y, z);
+    }
+
+    public float Lerp(float a, float b, float t)
+    {
+        return a + ((b - a) * t);
+    }
+
+    public float GetDistanceToPoint(IntPtr objectA, Vec3 point)
+    {
+        Vec3 aPos;
+        TransformGetPosition(objectA, out aPos);
+
+        float temp1 = aPos.x - point.x;
+        float temp2 = aPos.y - point.y;
+        return (float)Math.Sqrt((temp1 * temp1) + (temp2 * temp2));
+    }
+
+    public void GameDumpRead(IntPtr ReadFile)
+    {
+        // Any stored value other than 1 reads as closed; a door loaded as open is also marked
+        // done.
+        victoryRoyale = DeserializeInt(ReadFile, "Door" + tagNum.ToString() + "Open") == 1;
+
+        done = victoryRoyale;
+    }
+
+    public void GameDumpSave(IntPtr WriteFile)
+    {
+        SaveAddInt(WriteFile, "Door" + tagNum.ToString() + "Open", victoryRoyale ? 1 : 0);
+    }
+
+    public override void Exit()
+    {
+    }
+}

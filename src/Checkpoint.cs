@@ -5,6 +5,8 @@ using System.Text.RegularExpressions;
 
 public class Checkpoint : KL_Script
 {
+    public override void Startup(IntPtr parent) { } //TMPSTUB
+    public override void Update(float dt) { } //TMPSTUB
     //static member to always keep track of where the player gets sent
     static int currentCheckPoint = 0;
     static string nextLevel = "";

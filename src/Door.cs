@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 
 class Door : KL_Script
 {
+    public override void Update(float dt) { } //TMPSTUB
     private PlayerManager playerManager;
     private IntPtr myLamp = IntPtr.Zero;
     private Vec3 endPointPosition;

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using KL_Script_Interface;
+using KL_Scripts;
 using System.Text.RegularExpressions;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using KL_Scripts;
-using static KL_Scripts.KL_Script;
+using static KL_Script;
 
 /// <summary>
 /// Chest script: builds a seven-entity contents tooltip on demand and freezes time while it is
@@ -9,6 +9,7 @@ using static KL_Scripts.KL_Script;
 /// </summary>
 class LaunchUnlock : KL_Script
 {
+    public override void Update(float dt) { } //TMPSTUB
     nint WLaunchPrompt = IntPtr.Zero;
     private PlayerManager playerManager;
 

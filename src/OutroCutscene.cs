@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using KL_Scripts;
-using static KL_Scripts.KL_Script;
+using static KL_Script;
 
 partial class OutroCutscene : KL_Script
 {

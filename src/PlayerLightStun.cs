@@ -56,7 +56,7 @@ class PlayerLightStun : KL_Script
     {
         // The timer must be at or below zero, so a new stun starts no sooner than 2.5 seconds
         // after the last.
-        if (InputGetMouseButtonDown(playerManager.flashbangButton) && playerManager.playerMode == PlayerMode.NORMAL && stunTimer <= 0)
+        if (InputGetMouseButtonDown(playerManager.flashbangButton) && playerManager.playerMode == PlayerManager.PlayerMode.Light && stunTimer <= 0)
         {
             SoundPlay("StunPowerUp", "SFX", false, 0.25f);
 

@@ -1,9 +1,9 @@
-using KL;
 using System;
 using System.Runtime.InteropServices;
 
 public class PlayerManager : KL_Script
 {
+    public override void Update(float dt) { } //TMPSTUB
     public enum PlayerMode
     {
         Light,
@@ -382,6 +382,11 @@ public class PlayerManager : KL_Script
         if (disableCollider) { EntityComponentSetEnabled(playerPtr, ComponentType.eCollider, false); }
         if (disableSprite) { EntityComponentSetEnabled(playerPtr, ComponentType.eSprite, false); }
     }
+    public void UpdateCheckpoint(Vec3 pos, string tag)
+    {
+        respawnPos = pos;
+        checkTag = tag;
+    }
     public void SetPlayerLightSource(PlayerMode state, bool enable)
     {
         IntPtr playerPtr = state == PlayerMode.Light ? lightPlayer : knightPlayer;
@@ -568,6 +573,17 @@ public class PlayerManager : KL_Script
         // saved in the global file below.
         SaveAddVec3(writeFile, "currentSpawnPoint", respawnPos);
         SaveAddString(writeFile, "CurrentCheckPoint", checkTag);
+    }
+    public void GameDumpRead(IntPtr readFile)
+    {
+        if (DeserializeContains(readFile, "currentSpawnPoint"))
+        {
+            respawnPos = DeserializeVec3(readFile, "currentSpawnPoint");
+        }
+        if (DeserializeContains(readFile, "CurrentCheckPoint"))
+        {
+            checkTag = DeserializeString(readFile, "CurrentCheckPoint");
+        }
     }
     public void GameDumpSaveGlobal(IntPtr writeFile)
     {

@@ -1,4 +1,5 @@
 using System;
+using KL_Scripts;
 
 
 /// <summary>

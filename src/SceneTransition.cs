@@ -2,6 +2,7 @@ using System;
 
 public class SceneTransition : KL_Script
 {
+    public override void Update(float dt) { } //TMPSTUB
     static public float waitToTransition = 0.25f;
 
     private string prevscene;

@@ -7,6 +7,7 @@ using System;
 /// </summary>
 public class Signiflyer : KL_Script
 {
+    public override void Update(float dt) { } //TMPSTUB
 
     // IDs
     static int IDCounter = 0;

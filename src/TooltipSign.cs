@@ -1,3 +1,4 @@
+using System;
 using KL_Scripts;
 using System.Collections.Generic;
 /// <summary>
@@ -6,16 +7,16 @@ using System.Collections.Generic;
 /// </summary>
 class TooltipSign : KL_Script
 {
-    nint EPrompt = nint.Zero;
+    nint EPrompt = IntPtr.Zero;
     int RenderLayer = 100;
     public List<nint> Tooltip = new List<nint> { };
-    nint TooltipBG = nint.Zero;
-    nint TooltipFG = nint.Zero;
-    nint TooltipTextA = nint.Zero;
-    nint TooltipTextB = nint.Zero;
-    nint TooltipTextC = nint.Zero;
-    nint TooltipTextD = nint.Zero;
-    nint TooltipESig = nint.Zero;
+    nint TooltipBG = IntPtr.Zero;
+    nint TooltipFG = IntPtr.Zero;
+    nint TooltipTextA = IntPtr.Zero;
+    nint TooltipTextB = IntPtr.Zero;
+    nint TooltipTextC = IntPtr.Zero;
+    nint TooltipTextD = IntPtr.Zero;
+    nint TooltipESig = IntPtr.Zero;
 
     int TooltipTextSize = 20;
     string TextA = "";
@@ -28,6 +29,7 @@ class TooltipSign : KL_Script
     Vec3 PlayerPos = new Vec3(0, 0, 0);
     Vec3 thisPos = new Vec3(0, 0, 0);
     public bool TooltipInstantiated = false;
+    bool closedHere = false;
 
     float TriggerDistance = 120f;
 
@@ -127,6 +129,35 @@ class TooltipSign : KL_Script
         // Overwrites the count rather than adding to it. This is only right if tipTags was still
         // full when the read began.
         tipCount = seenTips;
+    }
+
+    /// <summary>
+    /// True while this sign must not open: its tooltip is up (W closes it, and Update still runs at
+    /// time scale 0), or it was closed and the player has not yet left the trigger distance.
+    /// </summary>
+    bool Wait(float dt)
+    {
+        if (TooltipInstantiated)
+        {
+            if (InputGetKeyDown(Keys.W))
+            {
+                DestroyTooltip();
+                closedHere = true;
+            }
+            return true;
+        }
+        if (closedHere)
+        {
+            PlayerGetPosition(out PlayerPos);
+            closedHere = CheckDistance(PlayerPos, thisPos) < TriggerDistance;
+            return true;
+        }
+        return false;
+    }
+
+    void PlayerGetPosition(out Vec3 pos)
+    {
+        TransformGetPosition(playerManager.currentPlayer, out pos);
     }
 
     public double CheckDistance(Vec3 A, Vec3 B)
@@ -243,7 +274,7 @@ class TooltipSign : KL_Script
         for (int i = 0; i < Tooltip.Count; i++)
         {
             DeleteEntity(Tooltip[i]);
-            Tooltip[i] = nint.Zero;
+            Tooltip[i] = IntPtr.Zero;
         }
         TooltipInstantiated = false;
         SetTimeScale(RecordedTimeScale);
@@ -377,14 +408,14 @@ class TooltipSign : KL_Script
             TextD = "";
         }
     }
-    public override void TimestepUpdate(float dt)
+    public override void Update(float dt)
     {
         if (Wait(dt))
         {
             return;
         }
         // Checked only while closed, so a shown tooltip does not respawn every step. Closing
-        // happens through DestroyTooltip, which is called from elsewhere.
+        // happens in Wait, on W.
         if (!TooltipInstantiated)
         {
             PlayerGetPosition(out PlayerPos);

@@ -1,3 +1,4 @@
+using System;
 using KL_Scripts;
 /// <summary>
 /// Vent pair: the letters L/R/D/U in the entry tag choose the key that enters it, and the letters
@@ -5,6 +6,7 @@ using KL_Scripts;
 /// </summary>
 class Vent : KL_Script
 {
+    public override void Startup(System.IntPtr parent) { } //TMPSTUB
     string tag = "";
     nint player;
     nint myBrotherInChrist;
@@ -55,7 +57,7 @@ class Vent : KL_Script
     {
         // The player is looked up lazily on the first Update, and its starting light is saved so
         // it can be restored after the trip.
-        if (player == (nint.Zero))
+        if (player == (IntPtr.Zero))
         {
             player = GetEntityByTag("LightPlayer");
             LightSourceGetLightRadius(player, out playerStartRad);

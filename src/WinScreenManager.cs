@@ -173,7 +173,7 @@ ButtonListenerDelegate DestroyMainMenuConfFunc;
             if(played0 == false)
             {
                 played0 = true;
-                SoundPlay("Doors, Wood, Slam, Squeak SND1508", "UISFX", false);
+                SoundPlay("Doors, Wood, Slam, Squeak SND1508", "UISFX", false, 1.0f);
             }
 
             // The title alternates white and purple every 0.25 s between 0.25 and 1.25 s, ends
@@ -210,7 +210,7 @@ ButtonListenerDelegate DestroyMainMenuConfFunc;
         if(Timer >= TextTime && played1 == false)
         {
             played1 = true;
-            SoundPlay("Doors, Wood, Slam, Squeak SND1508", "UISFX", false);
+            SoundPlay("Doors, Wood, Slam, Squeak SND1508", "UISFX", false, 1.0f);
             whiteColor = new Vec4(1f, 1f, 1f, 1f);
             SpriteSetColor(WinScreenSmallerText, ref whiteColor);
         }
@@ -221,7 +221,7 @@ ButtonListenerDelegate DestroyMainMenuConfFunc;
         if(Timer >= ButtonTime && played2 == false)
         {
             played2 = true;
-            SoundPlay("Doors, Wood, Slam, Squeak SND1508", "UISFX", false);
+            SoundPlay("Doors, Wood, Slam, Squeak SND1508", "UISFX", false, 1.0f);
             ButtonSetActive(MainMenuButton, true);
             ButtonSetColor(MainMenuButton, true, buttonColor);
             ButtonSetColor(MainMenuButton, false, buttonColor2);
@@ -231,7 +231,7 @@ ButtonListenerDelegate DestroyMainMenuConfFunc;
         if (Timer > ButtonTime + 0.15f && played3 == false)
         {
             played3 = true;
-            SoundPlay("Doors, Wood, Slam, Squeak SND1508", "UISFX", false);
+            SoundPlay("Doors, Wood, Slam, Squeak SND1508", "UISFX", false, 1.0f);
             ButtonSetActive(QuitButton, true);
             ButtonSetColor(QuitButton, true, buttonColor);
             ButtonSetColor(QuitButton, false, buttonColor2);
@@ -239,7 +239,7 @@ ButtonListenerDelegate DestroyMainMenuConfFunc;
         if (Timer > ButtonTime + 0.3f && played4 == false)
         {
             played4 = true;
-            SoundPlay("Doors, Wood, Slam, Squeak SND1508", "UISFX", false);
+            SoundPlay("Doors, Wood, Slam, Squeak SND1508", "UISFX", false, 1.0f);
             SpriteSetColor(TimerEnt, ref buttonColor2);
         }
 

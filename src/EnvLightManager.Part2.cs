@@ -1,0 +1,6 @@
+using System;
+
+partial class EnvLightManager : KL_Script
+{
+    void LetThereBeLight() { } //TMPSTUB
+}

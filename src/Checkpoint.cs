@@ -5,8 +5,6 @@ using System.Text.RegularExpressions;
 
 public class Checkpoint : KL_Script
 {
-    public override void Startup(IntPtr parent) { } //TMPSTUB
-    public override void Update(float dt) { } //TMPSTUB
     //static member to always keep track of where the player gets sent
     static int currentCheckPoint = 0;
     static string nextLevel = "";
@@ -63,6 +61,121 @@ public class Checkpoint : KL_Script
     private float waitArmorSound = 0.3f;
 
     private float armorXoffset = 48;
+
+    public override void Startup(IntPtr parent)
+    {
+        Parent = parent;
+        EntityGetTag(Parent, out checkPointTag);
+        TransformGetPosition(Parent, out checkPointPos);
+        knight = GetEntityByTag("KnightPlayer");
+
+        // Every other torch of the Checkpoint archetype goes dark when this one is lit.
+        foreach (IntPtr checkPoint in GetEntitiesByArchetype("Checkpoint"))
+        {
+            if (checkPoint != Parent)
+            {
+                otherCheckpoints.Add(checkPoint);
+            }
+        }
+
+        // The "W" prompt above the torch, hidden until the player comes near.
+        prompt = CreateEntity("PromptText", "PromptMessage");
+        Vec3 promptPos = new Vec3(checkPointPos.x, checkPointPos.y + 80, checkPointPos.z + 1);
+        TransformSetPosition(prompt, ref promptPos);
+        SpriteSetLayer(prompt, ref renderLayer);
+        TextSetText(prompt, "W", 20);
+        Vec4 hidden = new Vec4(1, 1, 1, 0);
+        SpriteSetColor(prompt, ref hidden);
+        currentLightPower = fullPow;
+    }
+
+    public override void Update(float dt)
+    {
+        TransformGetPosition(playerManager.currentPlayer, out playerPos);
+        bool playerNear = CheckVecDist(playerPos, checkPointPos) < triggerDistance;
+
+        Vec4 promptColor = new Vec4(1, 1, 1, playerNear ? 1 : 0);
+        SpriteSetColor(prompt, ref promptColor);
+
+        if (playerNear)
+        {
+            if (InputGetKeyDown(Keys.W) && !beginBlackout)
+            {
+                OnCheckPointClick();
+                // Once the knight is unlocked, lighting a torch as the wisp also brings the empty
+                // armour to the respawn point beside it, hidden by a blackout.
+                if (playerManager.knightUnlocked && playerManager.playerMode == PlayerManager.PlayerMode.Light)
+                {
+                    beginBlackout = true;
+                }
+            }
+
+            // One idle fire sound is shared by all torches and kept going while the player is near.
+            if (idleFire.isDone())
+            {
+                idleFire = SoundPlay("Fire, Idle, Torch", "SFX", false, maxIdleSound);
+            }
+        }
+
+        if (activate)
+        {
+            ActivateSequence(dt);
+        }
+
+        // The flame burst runs while burstTimer counts down.
+        if (burstTimer > 0)
+        {
+            burstTimer -= dt;
+            if (!burstOn)
+            {
+                burstOn = true;
+                ParticleEmitterSetActive(Parent, "FlameBurst", true);
+            }
+        }
+        else if (burstOn)
+        {
+            burstOn = false;
+            ParticleEmitterSetActive(Parent, "FlameBurst", false);
+        }
+
+        if (beginBlackout)
+        {
+            Blackout(dt);
+        }
+    }
+
+    /// <summary>
+    /// The lights in allLights fade out, the armour is moved to the respawn point with a step, and
+    /// the lights fade back in to fullPow.
+    /// </summary>
+    public void Blackout(float dt)
+    {
+        if (!quitFading)
+        {
+            currentLightPower = Math.Max(0, currentLightPower - dt * fadeOutMult);
+            if (currentLightPower <= 0)
+            {
+                knightPos = playerManager.respawnPos;
+                TransformSetPosition(knight, ref knightPos);
+                SoundPlay("back_003", "SFX", false, 0.5f);
+                quitFading = true;
+            }
+        }
+        else
+        {
+            currentLightPower = Math.Min(fullPow, currentLightPower + dt * fadeInMult);
+            if (currentLightPower >= fullPow)
+            {
+                quitFading = false;
+                beginBlackout = false;
+            }
+        }
+        foreach (IntPtr lightSource in allLights)
+        {
+            LightSourceSetLightPower(lightSource, ref currentLightPower);
+        }
+    }
+
     public override void LateInit()
     {
         KL_Script pManagerScript;

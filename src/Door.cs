@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 
 class Door : KL_Script
 {
-    public override void Update(float dt) { } //TMPSTUB
     private PlayerManager playerManager;
     private IntPtr myLamp = IntPtr.Zero;
     private Vec3 endPointPosition;
@@ -63,6 +62,72 @@ class Door : KL_Script
         playerManager = (PlayerManager)pManagerScript;
 
         playerEntity = playerManager.currentPlayer;
+    }
+
+    public override void Update(float dt)
+    {
+        // The lamp is looked up once, waitTime after the start. A door loaded open is put straight
+        // at its end point.
+        if (waitToFindTimer > 0)
+        {
+            waitToFindTimer -= dt;
+            if (waitToFindTimer <= 0)
+            {
+                myLamp = GetEntityByTag("Lamp" + tagNum.ToString());
+
+                // The door slides by its own length: sideways for H doors, up for the others.
+                Vec2 doorSize;
+                ColliderGetDimensions(Parent, out doorSize);
+                endPointPosition = doorPosition;
+                if (tag.Contains("H"))
+                {
+                    endPointPosition.x += doorSize.x;
+                }
+                else
+                {
+                    endPointPosition.y += doorSize.y;
+                }
+
+                if (done)
+                {
+                    TransformSetPosition(Parent, ref endPointPosition);
+                }
+            }
+            return;
+        }
+
+        if (!done && myLamp != IntPtr.Zero && isLit(myLamp))
+        {
+            done = true;
+            victoryRoyale = true;
+            moveDoor = true;
+            CameraSetTarget(Parent);
+            doorSound = SoundPlay("DoorOpen", "SFX", false, 1.0f);
+        }
+
+        // The camera watches the door for moveIn seconds while it slides.
+        if (moveDoor)
+        {
+            MoveAnim(Parent, endPointPosition, dt * dtDoorMult);
+            moveIn -= dt;
+            if (moveIn <= 0)
+            {
+                moveDoor = false;
+                goBack = true;
+            }
+        }
+
+        // After moveBack more seconds the camera goes back to the player.
+        if (goBack)
+        {
+            moveBack -= dt;
+            if (moveBack <= 0)
+            {
+                goBack = false;
+                playerEntity = playerManager.currentPlayer;
+                CameraSetTarget(playerEntity);
+            }
+        }
     }
 
     public void MoveAnim(IntPtr Entity, Vec3 EndPos, float dt)

@@ -9,7 +9,6 @@ using static KL_Script;
 /// </summary>
 class LaunchUnlock : KL_Script
 {
-    public override void Update(float dt) { } //TMPSTUB
     nint WLaunchPrompt = IntPtr.Zero;
     private PlayerManager playerManager;
 
@@ -37,6 +36,7 @@ class LaunchUnlock : KL_Script
     private Vec3 thisPos;
 
     int RenderLayer = 100;
+    bool playerAtChest = false;
 
 
     public override void Startup(nint parent)
@@ -65,6 +65,8 @@ class LaunchUnlock : KL_Script
 
         ColliderSetActiveStatus(Parent, true);
         ColliderSetTag(Parent, "LaunchUnlock");
+        // Read here, not in Startup: PlayerManager places the chest only after creating it.
+        TransformGetPosition(Parent, out thisPos);
 
         // An already-claimed chest shows the open sprite and "Empty" in white instead of the
         // yellow item line.
@@ -80,9 +82,8 @@ class LaunchUnlock : KL_Script
     }
 
     /// <summary>
-    /// Every element is placed relative to thisPos, which is never assigned here, so the offsets
-    /// below are measured from its default value. Calling this twice without DestroyTooltip
-    /// overwrites the handles and loses the first set of entities.
+    /// Every element is placed relative to thisPos, the chest's position. Calling this twice
+    /// without DestroyTooltip overwrites the handles and loses the first set of entities.
     /// </summary>
     public void InstantiateLaunchTooltip()
     {
@@ -167,6 +168,49 @@ class LaunchUnlock : KL_Script
         RecordedTimeScale = GetTimeScale();
         SetTimeScale(0);
         LaunchTooltipInstantiated = true;
+    }
+
+    /// <summary>
+    /// W at the chest opens the tooltip, W again closes it. The first close unlocks the launch and
+    /// leaves the chest open and empty.
+    /// </summary>
+    public override void Update(float dt)
+    {
+        if (!InputGetKeyDown(Keys.W))
+        {
+            return;
+        }
+        if (LaunchTooltipInstantiated)
+        {
+            DestroyTooltip();
+            if (!playerManager.launchUnlocked)
+            {
+                playerManager.UnlockLaunch();
+                SpriteSetTexture(Parent, "openchest");
+                TextC = "Empty";
+                TextCColor = new Vec4(1, 1, 1, 1);
+            }
+        }
+        else if (playerAtChest)
+        {
+            InstantiateLaunchTooltip();
+        }
+    }
+
+    public void OnCollisionEnter(nint other)
+    {
+        if (other == playerManager.currentPlayer)
+        {
+            playerAtChest = true;
+        }
+    }
+
+    public void OnCollisionExit(nint other)
+    {
+        if (other == playerManager.currentPlayer)
+        {
+            playerAtChest = false;
+        }
     }
 
     public void DestroyTooltip()

@@ -400,6 +400,10 @@ partial class MainMenuManager : KL_Script
         CMReturnFunc =  (OptionsMenu);
         KL_Script.ButtonAddListener(CMReturnButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(CMReturnFunc));
 
+        OMControlsButton = KL_Script.GetEntityByTag("OMControlsButton");
+        OMControlsFunc =  (ControlsMenu);
+        KL_Script.ButtonAddListener(OMControlsButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(OMControlsFunc));
+
         // The handle fields are still zero at this point, so each list starts as one zero slot per
         // confirmation element. The Instantiate methods fill the slots by index. The order of the
         // Add calls fixes which index holds which element.

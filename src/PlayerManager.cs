@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 
 public class PlayerManager : KL_Script
 {
-    public override void Update(float dt) { } //TMPSTUB
     public enum PlayerMode
     {
         Light,
@@ -208,6 +207,51 @@ public class PlayerManager : KL_Script
                 TransformSetPosition(knightPlayer, ref pos);
             }
         }
+    }
+    public override void Update(float dt)
+    {
+        // Intro hover: the wisp hangs at introOffsetPos until the countdown runs out, then drops.
+        // Its first landing calls Intro().
+        if (countdown > 0)
+        {
+            countdown -= dt;
+            if (countdown <= 0)
+            {
+                PhysicsEnableGravity(lightPlayer);
+                playedIntro = true;
+            }
+        }
+
+        // The light reaching the empty armour unlocks the knight and shows the armour tooltip.
+        if (!knightUnlocked && playerMode == PlayerMode.Light && IsTouching(lightPlayer, knightPlayer))
+        {
+            UnlockKnight();
+            InstantiateArmorTooltip();
+        }
+        // W closes the armour tooltip; the first recall then pulls the light into the armour.
+        if (ArmorTooltipInstantiated && InputGetKeyDown(Keys.W))
+        {
+            DeleteEntity(LaunchTooltip);
+            LaunchTooltip = IntPtr.Zero;
+            SetTimeScale(RecordedTimeScale);
+            ArmorTooltipInstantiated = false;
+            firstRecall = true;
+        }
+
+        if (playerMode == PlayerMode.Knight && launchUnlocked)
+        {
+            LaunchLight();
+        }
+    }
+    bool IsTouching(IntPtr a, IntPtr b)
+    {
+        Vec3 aPos, bPos;
+        Vec2 aSize, bSize;
+        TransformGetPosition(a, out aPos);
+        TransformGetPosition(b, out bPos);
+        ColliderGetDimensions(a, out aSize);
+        ColliderGetDimensions(b, out bSize);
+        return MathF.Abs(aPos.x - bPos.x) <= (aSize.x + bSize.x) / 2 && MathF.Abs(aPos.y - bPos.y) <= (aSize.y + bSize.y) / 2;
     }
     public void InstantiateArmorTooltip()
     {

@@ -2,7 +2,6 @@ using System;
 
 public class SceneTransition : KL_Script
 {
-    public override void Update(float dt) { } //TMPSTUB
     static public float waitToTransition = 0.25f;
 
     private string prevscene;
@@ -105,6 +104,62 @@ public class SceneTransition : KL_Script
             KL_Script.CameraSetPosition(new Vec3(4194, 515, 0.0f));
         }
     }
+    public override void Update(float dt)
+    {
+        // On the first frame, the transition that leads back to the previous scene brings the
+        // player in: placed here and walked playerEndPointX units inward, toward where the
+        // player starts in this scene.
+        if (doOnce == false)
+        {
+            doOnce = true;
+            if (myTag == prevscene && PlayerManager.playerTransitionedFrom != "")
+            {
+                playerTag = PlayerManager.playerTransitionedFrom;
+                player = KL_Script.GetEntityByTag(playerTag);
+                Vec3 playerStart;
+                KL_Script.TransformGetPosition(player, out playerStart);
+                KL_Script.TransformGetPosition(Parent, out newPlayerPos);
+                endDirection = playerStart.x >= newPlayerPos.x ? 1 : -1;
+                playerEndPoint = new Vec3(newPlayerPos.x + endDirection * playerEndPointX, newPlayerPos.y, newPlayerPos.z);
+
+                KL_Script.TransformSetPosition(player, ref newPlayerPos);
+                KL_Script.ColliderSetActiveStatus(Parent, false);
+                KL_Script.EntityComponentSetEnabled(player, ComponentType.eScript, false);
+                movePlayer = true;
+            }
+        }
+
+        // Otherwise the player is whoever PlayerManager has in control.
+        if (movePlayer == false && transitionTime <= 0)
+        {
+            player = playerManager.currentPlayer;
+            KL_Script.EntityGetTag(player, out playerTag);
+        }
+
+        InputChecks();
+        LightTransitions(dt);
+        PlayerMoveTransition(dt);
+
+        // After contact: the music leaves, the win screen's white sprite fades in, and the next
+        // scene loads once waitToTransition has passed.
+        if (transitionTime > 0)
+        {
+            MusicManager.leaving = true;
+            fade = myTag == "WinScreen";
+            transitionTime -= dt;
+            if (transitionTime <= 0)
+            {
+                KL_Script.SetSceneByName(myTag);
+            }
+        }
+        if (fade)
+        {
+            KL_Script.SpriteGetColor(whiteEndFade, out Vec4 white);
+            white.w = Math.Min(1, white.w + dt * fadeMult);
+            KL_Script.SpriteSetColor(whiteEndFade, ref white);
+        }
+    }
+
     /// <summary>
     /// Pressing away from endDirection while the player is being moved stops them and removes
     /// control.

@@ -7,8 +7,6 @@ using System;
 /// </summary>
 public class Signiflyer : KL_Script
 {
-    public override void Update(float dt) { } //TMPSTUB
-
     // IDs
     static int IDCounter = 0;
     public int ID = 0;
@@ -128,6 +126,104 @@ public class Signiflyer : KL_Script
         {
             moveToB = true;
         }
+    }
+
+    /// <summary>
+    /// Finds the two managers, makes the three sparks and registers the flyer. Every flyer of the
+    /// scene has its ID by now, so the counter starts again from 0 for the next scene.
+    /// </summary>
+    public override void LateInit()
+    {
+        KL_Script script;
+        EntityGetKLScript(GetEntityByTag("CollectibleManager"), out script);
+        collectManager = (CollectibleManager)script;
+        EntityGetKLScript(GetEntityByTag("PlayerManager"), out script);
+        playerManager = (PlayerManager)script;
+
+        firstLilGuy = MakeLilGuy(currentColorA);
+        secondLilGuy = MakeLilGuy(currentColorB);
+        thirdLilGuy = MakeLilGuy(currentColorC);
+
+        collectManager.SigniflyerRegister(this);
+        ResetIDCounter();
+    }
+
+    IntPtr MakeLilGuy(Vec4 color)
+    {
+        IntPtr lilGuy = CreateEntity("FlyerPart", "csharpobjects");
+        TransformSetScale(lilGuy, ref partSize);
+        SpriteSetColor(lilGuy, ref color);
+        return lilGuy;
+    }
+
+    public override void Update(float dt)
+    {
+        TransformGetPosition(Parent, out myPos);
+
+        if (!collected)
+        {
+            AnimateSigniflyer(dt);
+
+            TransformGetPosition(playerManager.currentPlayer, out playerPos);
+            if (GetDistanceToPoint(Parent, playerPos) < radiusA + bobbingDist)
+            {
+                collected = true;
+                collectManager.SigniflyerCollected(this);
+                SoundPlay("Collect", "SFX", false, 0.5f);
+            }
+            return;
+        }
+
+        // Collected: the sparks first burst away from the centre, pause, then fly to the player,
+        // shrinking and fading, while the flyer's light fades.
+        TransformGetPosition(playerManager.currentPlayer, out playerPos);
+        if (awayTimer < moveAwayTime)
+        {
+            awayTimer += dt;
+            MoveAway(firstLilGuy, dt);
+            MoveAway(secondLilGuy, dt);
+            MoveAway(thirdLilGuy, dt);
+        }
+        else if (!goToPlayer)
+        {
+            pauseTime -= dt;
+            goToPlayer = pauseTime <= 0;
+        }
+        else
+        {
+            completeA = completeA || FlyToPlayer(firstLilGuy, ref currentScaleA, ref currentColorA, dtMultATowards, dt);
+            completeB = completeB || FlyToPlayer(secondLilGuy, ref currentScaleB, ref currentColorB, dtMultBTowards, dt);
+            completeC = completeC || FlyToPlayer(thirdLilGuy, ref currentScaleC, ref currentColorC, dtMultCTowards, dt);
+        }
+
+        lerpedLightPower = Lerp(currentLightPower, 0, dt * colorSpeed);
+        currentLightPower = lerpedLightPower;
+        LightSourceSetLightPower(Parent, ref currentLightPower);
+
+        if (completeA && completeB && completeC)
+        {
+            DeleteEntity(Parent);
+        }
+    }
+
+    void MoveAway(IntPtr lilGuy, float dt)
+    {
+        TransformGetPosition(lilGuy, out Vec3 lilGuyPos);
+        Vec3 away = lilGuyPos + (lilGuyPos - myPos);
+        MoveAnim(lilGuy, away, dt * awaySpeed);
+    }
+
+    /// <summary>
+    /// True once the spark has reached the player and faded out.
+    /// </summary>
+    bool FlyToPlayer(IntPtr lilGuy, ref Vec3 scale, ref Vec4 color, float towards, float dt)
+    {
+        MoveAnim(lilGuy, playerPos, dt * Math.Max(minTowardsSpeed, Math.Min(maxTowardsSpeed, towards)));
+        scale = LerpVec3(scale, new Vec3(0, 0, 1), dt * scaleSpeed);
+        TransformSetScale(lilGuy, ref scale);
+        color = LerpVec4(color, endColor, dt * colorSpeed);
+        SpriteSetColor(lilGuy, ref color);
+        return GetDistanceToPoint(lilGuy, playerPos) <= 10f || color.w <= 0.05f;
     }
 
     public void AnimateSigniflyer(float dt)

@@ -6,7 +6,6 @@ using KL_Scripts;
 /// </summary>
 class Vent : KL_Script
 {
-    public override void Startup(System.IntPtr parent) { } //TMPSTUB
     string tag = "";
     nint player;
     nint myBrotherInChrist;
@@ -52,6 +51,29 @@ class Vent : KL_Script
 
     SoundPlayer ventEnter;
     bool vented;
+
+    /// <summary>
+    /// The tag is the pair ("V1"), the side (A or B), then the direction letters. The linked vent is
+    /// the other side of the same pair, whatever its direction.
+    /// </summary>
+    public override void Startup(nint parent)
+    {
+        Parent = parent;
+        EntityGetTag(Parent, out tag);
+
+        int sideIndex = tag.IndexOfAny(new char[] { 'A', 'B' }, 1);
+        string pair = tag.Substring(0, sideIndex);
+        string otherSide = tag[sideIndex] == 'A' ? "B" : "A";
+        foreach (string letter in directionLettering)
+        {
+            nint brother = GetEntityByTag(pair + otherSide + letter);
+            if (brother != IntPtr.Zero)
+            {
+                myBrotherInChrist = brother;
+                brotherTag = pair + otherSide + letter;
+            }
+        }
+    }
 
     public override void Update(float dt)
     {

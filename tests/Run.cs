@@ -15,9 +15,9 @@ public class Run
     public readonly List<string> Lines = new List<string>();
     public readonly Engine Engine;
 
-    public Run(string scene, string input, string saves = null)
+    public Run(string folder, string scene, string input, string saves = null)
     {
-        string dir = Path.Combine(Path.GetDirectoryName(new System.Uri(typeof(Run).Assembly.CodeBase).LocalPath), "scenes");
+        string dir = Path.Combine(Path.GetDirectoryName(new System.Uri(typeof(Run).Assembly.CodeBase).LocalPath), "scenes", folder);
         saves = saves ?? Path.Combine(Path.GetTempPath(), "kl-saves-" + System.Guid.NewGuid().ToString("N"));
         Engine = new Engine(dir, Lines.Add, saves);
         Engine.Run(scene, input.Split('\n'));

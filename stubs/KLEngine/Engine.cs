@@ -187,6 +187,7 @@ namespace KLEngine
             if (e.Deleted) return;
             e.Deleted = true;
             Print("delete " + e.Name);
+            Call(e, "Exit");
             Listeners.RemoveAll(l => l.Item1 == e);
             if (CameraTarget == e) CameraTarget = null;
             contacts.RemoveWhere(c => c.Item1 == e || c.Item2 == e);

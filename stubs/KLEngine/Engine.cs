@@ -543,6 +543,16 @@ namespace KLEngine
             return dx < 0 ? Section.eLeft : Section.eRight;
         }
 
+        // The side each entity was last touched on, so that an Exit reports where the contact was.
+        readonly Dictionary<Tuple<Entity, Entity>, Section> lastSections = new Dictionary<Tuple<Entity, Entity>, Section>();
+
+        public Section SectionFor(Entity parent, Entity other)
+        {
+            Section last;
+            if (!Overlap(parent, other) && lastSections.TryGetValue(Tuple.Create(parent, other), out last)) return last;
+            return SectionOf(parent, other);
+        }
+
         void Collide()
         {
             var now = new HashSet<Tuple<Entity, Entity>>();
@@ -555,8 +565,18 @@ namespace KLEngine
                     if (b.ColliderKind == ColliderType.eDynamic && j < i) continue;
                     if (Overlap(a, b)) now.Add(Tuple.Create(a, b));
                 }
+            foreach (var pair in now)
+            {
+                lastSections[pair] = SectionOf(pair.Item1, pair.Item2);
+                lastSections[Tuple.Create(pair.Item2, pair.Item1)] = SectionOf(pair.Item2, pair.Item1);
+            }
             foreach (var pair in contacts.Where(p => !now.Contains(p)).ToList()) Touch(pair, "OnCollisionExit");
             foreach (var pair in now) Touch(pair, contacts.Contains(pair) ? "OnCollisionStay" : "OnCollisionEnter");
+            foreach (var pair in contacts.Where(p => !now.Contains(p)))
+            {
+                lastSections.Remove(pair);
+                lastSections.Remove(Tuple.Create(pair.Item2, pair.Item1));
+            }
             contacts.Clear();
             contacts.UnionWith(now);
         }
@@ -588,7 +608,8 @@ namespace KLEngine
                 }
             }
             LoadScene(startScene);
-            for (Frame = 1; Frame <= frames && !Closed; Frame++)
+            Frame = 1;
+            for (; Frame <= frames && !Closed; Frame++)
             {
                 List<string> actions;
                 Step(due.TryGetValue(Frame, out actions) ? actions : new List<string>());

@@ -119,7 +119,7 @@ namespace KLEngine
         // ---- colliders ----
         public static void ColliderGetType(IntPtr entity, ref ColliderType colliderType) { colliderType = E(entity).ColliderKind; }
         public static void ColliderGetDimensions(IntPtr entity, ref Vec2 dimensions) { dimensions = E(entity).ColliderSize; }
-        public static void DynamicColliderGetCollisionInfo(IntPtr parent, IntPtr other, ref Section section) { section = Engine.SectionOf(E(parent), E(other)); }
+        public static void DynamicColliderGetCollisionInfo(IntPtr parent, IntPtr other, ref Section section) { section = W.SectionFor(E(parent), E(other)); }
         public static void ColliderSetActiveStatus(IntPtr entity, bool status) { E(entity).ColliderActive = status; }
         public static void ColliderSetTag(IntPtr parent, string tag) { E(parent).ColliderTag = tag; }
         public static void LineColliderGetPoints(IntPtr entity, ref Vec2[] points) { points = Engine.WorldLine(E(entity)); }

@@ -2,6 +2,10 @@
 // mono KLEngine.exe DIR START_SCENE INPUT
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
+
+// The tests reach the scripts and the engine in-process.
+[assembly: InternalsVisibleTo("Tests")]
 
 namespace KLEngine
 {

@@ -101,18 +101,29 @@ class Door : KL_Script
             done = true;
             victoryRoyale = true;
             moveDoor = true;
-            CameraSetTarget(Parent);
+            camParent = Parent;
+            CameraSetTarget(camParent);
             doorSound = SoundPlay("DoorOpen", "SFX", false, 1.0f);
         }
 
-        // The camera watches the door for moveIn seconds while it slides.
+        // The door slides until it reaches its end point.
         if (moveDoor)
         {
             MoveAnim(Parent, endPointPosition, dt * dtDoorMult);
+            if (GetDistanceToPoint(Parent, endPointPosition) < 1)
+            {
+                TransformSetPosition(Parent, ref endPointPosition);
+                moveDoor = false;
+            }
+        }
+
+        // The camera watches the door for moveIn seconds.
+        if (camParent != IntPtr.Zero)
+        {
             moveIn -= dt;
             if (moveIn <= 0)
             {
-                moveDoor = false;
+                camParent = IntPtr.Zero;
                 goBack = true;
             }
         }

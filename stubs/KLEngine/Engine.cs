@@ -95,6 +95,9 @@ namespace KLEngine
         }
         public IEnumerable<Entity> Live { get { return Entities.Where(e => !e.Deleted); } }
 
+        /// <summary>The live entities whose archetype or script class is kind.</summary>
+        public List<Entity> GetEntitiesOf(string kind) { return Live.Where(e => e.Archetype == kind || e.ScriptClass == kind).ToList(); }
+
         Entity NewEntity(string name)
         {
             var e = new Entity { Id = new IntPtr(nextId++), Name = name };

@@ -122,6 +122,10 @@ public class SceneTransition : KL_Script
                 endDirection = playerStart.x >= newPlayerPos.x ? 1 : -1;
                 playerEndPoint = new Vec3(newPlayerPos.x + endDirection * playerEndPointX, newPlayerPos.y, newPlayerPos.z);
 
+                // Walked in a straight line: no fall and no momentum from the previous scene.
+                Vec3 zero = Vec3.Zero;
+                KL_Script.PhysicsSetVelocity(player, ref zero);
+                KL_Script.PhysicsDisableGravity(player);
                 KL_Script.TransformSetPosition(player, ref newPlayerPos);
                 KL_Script.ColliderSetActiveStatus(Parent, false);
                 KL_Script.EntityComponentSetEnabled(player, ComponentType.eScript, false);

@@ -450,9 +450,8 @@ namespace KLEngine
                     int sp = args.LastIndexOf(' ');
                     Entity e = Find(args.Substring(0, sp), x => x.Has(ComponentType.eSlider));
                     if (e == null) { Print("info no slider " + args); break; }
-                    e.SliderValue = Floats(args.Substring(sp + 1))[0];
                     Print("slider " + args);
-                    foreach (IntPtr fn in e.SliderListeners.ToList()) Invoke(fn, e.SliderValue);
+                    Slide(e, Floats(args.Substring(sp + 1))[0]);
                     break;
                 }
                 case "dump":
@@ -475,6 +474,12 @@ namespace KLEngine
                 }
                 default: Print("info unknown action " + action); break;
             }
+        }
+
+        public void Slide(Entity e, float value)
+        {
+            e.SliderValue = value;
+            foreach (IntPtr fn in e.SliderListeners.ToList()) Invoke(fn, value);
         }
 
         // ---------------- the frame ----------------

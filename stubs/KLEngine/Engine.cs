@@ -442,7 +442,7 @@ namespace KLEngine
                     if (e == null || !e.Has(ComponentType.eButton)) { Print("info no button " + args); break; }
                     if (!e.ButtonActive) { Print("info button inactive " + args); break; }
                     Print("button " + args);
-                    foreach (IntPtr fn in e.ButtonListeners.ToList()) Invoke(fn);
+                    Click(e);
                     break;
                 }
                 case "slide":
@@ -474,6 +474,11 @@ namespace KLEngine
                 }
                 default: Print("info unknown action " + action); break;
             }
+        }
+
+        public void Click(Entity e)
+        {
+            foreach (IntPtr fn in e.ButtonListeners.ToList()) Invoke(fn);
         }
 
         public void Slide(Entity e, float value)

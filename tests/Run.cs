@@ -52,7 +52,11 @@ public class Run
         return this;
     }
 
-    public Entity E(string nameOrTag) { return Engine.Live.First(e => e.Name == nameOrTag || e.Tag == nameOrTag); }
+    /// <summary>The first live entity of that name or tag, else of that text.</summary>
+    public Entity E(string nameOrTag)
+    {
+        return Engine.Live.FirstOrDefault(e => e.Name == nameOrTag || e.Tag == nameOrTag) ?? Engine.Live.First(e => e.Text == nameOrTag);
+    }
     public T Script<T>(string nameOrTag) where T : KL_Script { return (T)E(nameOrTag).Script; }
 
     public bool Has(string text) { return Lines.Any(l => l.Contains(text)); }

@@ -55,9 +55,9 @@ class PlayTimeDisplay : KL_Script
         else
             TextSetText(Parent, "", 0);
         
-        // This block runs after the pause block and overwrites its text. While paused, it clears
-        // the text unless speedrun is off and the scene isn't the win screen, so on the win screen
-        // the timer is hidden while paused.
+        // This block runs after the pause block and overwrites its text. With speedrun on or on
+        // the win screen it hides the timer while paused; otherwise it clears the text only when
+        // not paused, so the pause block's timer stays.
         if (PauseManager.Speedrun == 1 || scene == "WinScreen")
         {
             playtime = SaveGetPlayTime();
@@ -86,7 +86,7 @@ class PlayTimeDisplay : KL_Script
             camPos.y += yOffset;
             TransformSetPosition(Parent, ref camPos);
         }
-        else
+        else if (!PauseManager.paused)
             TextSetText(Parent, "", 0);
     }
     public override void Exit()

@@ -200,7 +200,8 @@ namespace KLEngine
         void StartScript(Entity e)
         {
             if (e.ScriptClass == "") return;
-            Type type = typeof(KL_Script).Assembly.GetType(e.ScriptClass);
+            // The scripts of src/ are compiled in; a test may bring its own.
+            Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(e.ScriptClass)).FirstOrDefault(t => t != null);
             if (type == null) { Print("info no script class " + e.ScriptClass); return; }
             e.Script = (KL_Script)Activator.CreateInstance(type);
             if (e.Data.Count > 0) CallWithFile(e, "Deserialize", new Dictionary<string, string>(e.Data));

@@ -128,15 +128,7 @@ partial class MainMenuManager : KL_Script
     /// </summary>
     public void DestroyConfirmations()
     {
-        for (int i = 0; i < QuitConf.Count; i++)
-        {
-            KL_Script.DeleteEntity(QuitConf[i]);
-            QuitConf[i] = System.IntPtr.Zero;
-        }
-        for (int i = 0; i < DeleteConf.Count; i++)
-        {
-            KL_Script.DeleteEntity(DeleteConf[i]);
-            DeleteConf[i] = System.IntPtr.Zero;
-        }
+        PauseManager.DestroyMenu(QuitConf);
+        PauseManager.DestroyMenu(DeleteConf);
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 partial class OutroCutscene : KL_Script
 {
     /// <summary>
@@ -8,15 +6,7 @@ partial class OutroCutscene : KL_Script
     /// </summary>
     public void DestroyConfirmations()
     {
-        for (int i = 0; i < MainMenuConf.Count; i++)
-        {
-            DeleteEntity(MainMenuConf[i]);
-            MainMenuConf[i] = IntPtr.Zero;
-        }
-        for (int i = 0; i < QuitConf.Count; i++)
-        {
-            DeleteEntity(QuitConf[i]);
-            QuitConf[i] = IntPtr.Zero;
-        }
+        PauseManager.DestroyMenu(MainMenuConf);
+        PauseManager.DestroyMenu(QuitConf);
     }
 }

@@ -19,9 +19,9 @@ partial class PauseManager : KL_Script {
 
     /// <summary>
     /// Deletes every entity of the menu and sets its slots back to Zero, so slot 0 reads as "not on
-    /// screen" again.
+    /// screen" again. The other menus' dialogs use it too.
     /// </summary>
-    void DestroyMenu(List<IntPtr> Menu) {
+    public static void DestroyMenu(List<IntPtr> Menu) {
         for (int i = 0; i < Menu.Count; i++) {
             if (Menu[i] != IntPtr.Zero) {
                 DeleteEntity(Menu[i]);

@@ -35,4 +35,19 @@ public class CheckpointTests
         Assert.NotEqual(On, run.E("Torch2").LightColor);
         Assert.Equal(348f, run.Script<PlayerManager>("PlayerManager").respawnPos.x);
     }
+
+    [Fact]
+    public void OnceTheKnightIsUnlockedLightingATorchMovesTheArmourThereInTheDark()
+    {
+        var run = new Run("checkpoints", "Level1");
+        run.Engine.Slots[0].Global["KnightUnlocked"] = "1";
+        run.Frames(60, "keydown D").Step("keyup D").Step("keydown W").Frames(3, "keyup W");
+        Assert.True(run.E("Torch1").LightPower < 0.35f);
+        run.Frames(10);
+        Assert.Equal(new Vec3(348, -80, 0), run.E("KnightPlayer").Position);
+        Assert.True(run.E("LightPlayer").LightPower < 0.35f);
+        run.Frames(40);
+        Assert.Equal(0.35f, run.E("LightPlayer").LightPower);
+        Assert.Equal(0.35f, run.E("Torch1").LightPower);
+    }
 }

@@ -160,4 +160,22 @@ public class PlayerTests
         run.Frames(160, "mouseup Button1").Step("mousedown Button1");
         Assert.Equal(2, run.Lines.FindAll(l => l.Contains("sound StunPowerUp")).Count);
     }
+
+    [Fact]
+    public void ArrivingFromTheIntroTheLightHoversThenDropsAndItsLandingStartsTheLevel()
+    {
+        var run = new Run("player", "Intro");
+        run.Engine.PendingScene = "Level1";
+        run.Frames(40);
+        Entity light = run.E("LightPlayer");
+        Assert.Equal(new Vec3(0, 400, 0), light.Position);
+        Assert.Null(run.Engine.CameraTarget);
+        run.Frames(60);
+        Assert.True(light.Position.y < 400);
+        run.Frames(60);
+        Assert.True(run.Has("info SET LIGHT"));
+        Assert.Same(light, run.Engine.CameraTarget);
+        run.Frames(20, "keydown D");
+        Assert.True(light.Position.x > 50);
+    }
 }

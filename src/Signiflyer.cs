@@ -7,6 +7,7 @@ using System;
 /// </summary>
 public class Signiflyer : KL_Script
 {
+
     // IDs
     static int IDCounter = 0;
     public int ID = 0;
@@ -214,7 +215,7 @@ public class Signiflyer : KL_Script
     }
 
     /// <summary>
-    /// True once the spark has reached the player and faded out.
+    /// True once the spark has reached the player or faded out.
     /// </summary>
     bool FlyToPlayer(IntPtr lilGuy, ref Vec3 scale, ref Vec4 color, float towards, float dt)
     {

@@ -215,17 +215,13 @@ namespace KLEngine
             MethodInfo m = e.Script.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (m == null) return null;
             try { return m.Invoke(e.Script, args); }
-            catch (TargetInvocationException ex)
-            {
-                Print("error " + e.ScriptClass + "." + method + ": " + ex.InnerException.GetType().Name + " " + ex.InnerException.Message
-                    + " " + (ex.InnerException.StackTrace ?? "").Split('\n').FirstOrDefault()?.Trim());
-                return null;
-            }
+            catch (TargetInvocationException ex) { Report(e.ScriptClass + "." + method, ex.InnerException); return null; }
         }
 
-        public bool HasMethod(Entity e, string method)
+        // A script's exception is printed with where it came from, and the run goes on.
+        void Report(string where, Exception ex)
         {
-            return e.Script != null && e.Script.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) != null;
+            Print("error " + where + ": " + ex.GetType().Name + " " + ex.Message + " " + (ex.StackTrace ?? "").Split('\n').FirstOrDefault()?.Trim());
         }
 
         public IntPtr NewFile(Dictionary<string, string> contents)
@@ -247,11 +243,7 @@ namespace KLEngine
             // Under Mono this hands back the script's own delegate for its function pointer.
             Delegate d = Marshal.GetDelegateForFunctionPointer(fn, typeof(Action));
             try { d.DynamicInvoke(args); }
-            catch (TargetInvocationException ex)
-            {
-                Print("error listener: " + ex.InnerException.GetType().Name + " " + ex.InnerException.Message
-                    + " " + (ex.InnerException.StackTrace ?? "").Split('\n').FirstOrDefault()?.Trim());
-            }
+            catch (TargetInvocationException ex) { Report("listener", ex.InnerException); }
         }
 
         // ---------------- scenes ----------------

@@ -34,9 +34,10 @@ partial class MainMenuManager : KL_Script
             KL_Script.EntityComponentSetEnabled(KnightParticlesB1, ComponentType.eParticleEmitter, true);
             KL_Script.EntityComponentSetEnabled(KnightParticlesB2, ComponentType.eParticleEmitter, true);
         }
+        // From the key press on, the prompt keeps fading out and the shown buttons keep fading in.
+        SpriteFadeOut(PressKeyPrompt, ref PKPAlpha, FadeInTime, dt);
         if (!CanStart)
         {
-            SpriteFadeOut(PressKeyPrompt, ref PKPAlpha, FadeInTime, dt);
             Timer += dt;
             if (Timer >= TimeToStart)
             {
@@ -49,9 +50,8 @@ partial class MainMenuManager : KL_Script
                 CamMM = true;
             }
         }
-        else if (FadeInTimer < FadeInTime)
+        else
         {
-            FadeInTimer += dt;
             ButtonFadeIn(PlayButton, ref PlayButtonAlpha, FadeInTime, dt);
             ButtonFadeIn(OptionsButton, ref OptionsButtonAlpha, FadeInTime, dt);
             ButtonFadeIn(CreditsButton, ref CreditsButtonAlpha, FadeInTime, dt);

@@ -90,6 +90,7 @@ partial class MainMenuManager : KL_Script
     private ButtonListenerDelegate SaveFileFunc2;
     private ButtonListenerDelegate SaveFileFunc3;
     private ButtonListenerDelegate DeleteFunc;
+    private ButtonListenerDelegate DeleteConfFunc;
     private ButtonListenerDelegate StartFunc;
     public nint SaveFileInfoLabel = IntPtr.Zero;
     public nint ActText = IntPtr.Zero;
@@ -287,8 +288,8 @@ partial class MainMenuManager : KL_Script
         CollectibleText = KL_Script.GetEntityByTag("CollectibleText");
 
         DeleteButton = KL_Script.GetEntityByTag("DeleteButton");
-        DeleteFunc =  (InstantiateDeleteConfirmation);
-        KL_Script.ButtonAddListener(DeleteButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(DeleteFunc));
+        DeleteConfFunc =  (InstantiateDeleteConfirmation);
+        KL_Script.ButtonAddListener(DeleteButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(DeleteConfFunc));
 
         SigniflyerIcon = KL_Script.GetEntityByArchetype("SigniflyerIcon");
         // A fixed layer of 4, not relative to RenderLayer.

@@ -46,6 +46,7 @@ partial class OutroCutscene : KL_Script
     private float ButtonsAlpha = 0;
 
     private KL_Script.ButtonListenerDelegate MainMenuFunc;
+    private KL_Script.ButtonListenerDelegate MainMenuConfFunc;
     private KL_Script.ButtonListenerDelegate QuitFunc;
     private KL_Script.ButtonListenerDelegate QuitConfFunc;
     private KL_Script.ButtonListenerDelegate DestroyQuitConfFunc;
@@ -184,11 +185,11 @@ partial class OutroCutscene : KL_Script
         TransformSetPosition(MainMenuButton, ref mButtonPos);
         ButtonSetActive(MainMenuButton, false);
         TextSetText(MainMenuButton, "Return", 40);
-        MainMenuFunc = new ButtonListenerDelegate(InstantiateMainMenuConfirmation);
+        MainMenuConfFunc = new ButtonListenerDelegate(InstantiateMainMenuConfirmation);
         // The delegates are held in fields because only a native function pointer is passed on.
         // Without a live reference, the garbage collector could collect the delegate and the
         // pointer would dangle.
-        ButtonAddListener(MainMenuButton, Marshal.GetFunctionPointerForDelegate(MainMenuFunc));
+        ButtonAddListener(MainMenuButton, Marshal.GetFunctionPointerForDelegate(MainMenuConfFunc));
 
         QuitConfFunc = new ButtonListenerDelegate(InstantiateQuitConfirmation);
         ButtonAddListener(QuitButton, Marshal.GetFunctionPointerForDelegate(QuitConfFunc));
@@ -457,8 +458,6 @@ partial class OutroCutscene : KL_Script
             int layer5 = RenderLayer + 6;
             SpriteSetLayer(MainMenuConf[4], ref layer5);
             TextSetText(MainMenuConf[4], "YES", SubtitleFontSize);
-            // This overwrites the Return button's delegate field. That button's earlier pointer is
-            // then no longer kept alive by this object.
             MainMenuFunc = new ButtonListenerDelegate(MainMenu);
             ButtonAddListener(MainMenuConf[4], Marshal.GetFunctionPointerForDelegate(MainMenuFunc));
 

@@ -4,12 +4,15 @@ using System.Collections.Generic;
 partial class PauseManager : KL_Script {
 
     /// <summary>
-    /// Esc pauses the game, and Esc again unpauses it.
+    /// Esc pauses the game, and Esc again unpauses it. As on a focus loss, a game already frozen
+    /// (time scale 0, as under a tooltip) is not paused, so a scale of 0 is never recorded.
     /// </summary>
     public override void Update(float dt) {
         if (InputGetKeyDown(Keys.ESCAPE)) {
             if (!paused) {
-                Pause();
+                if (GetTimeScale() != 0) {
+                    Pause();
+                }
             }
             else {
                 Unpause();

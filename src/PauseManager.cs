@@ -42,6 +42,9 @@ partial class PauseManager : KL_Script {
     private ButtonListenerDelegate SpeedrunToggleFunc;
     private ButtonListenerDelegate DestroyMainMenuConfFunc;
     private ButtonListenerDelegate DestroyQuitConfFunc;
+    private ButtonListenerDelegate RestartConfFunc;
+    private ButtonListenerDelegate MainMenuConfFunc;
+    private ButtonListenerDelegate QuitConfFunc;
 
     private SliderListenerDelegate MasterVolumeFunc;
     private SliderListenerDelegate BGMVolumeFunc;
@@ -355,10 +358,10 @@ partial class PauseManager : KL_Script {
         int RL5 = RenderLayer + 3;
         SpriteSetLayer(PauseMenu[5], ref RL5);
         TextSetText(PauseMenu[5], "Restart", SubtitleFontSize);
-        // RestartFunc first points at the confirmation opener. InstantiateRestartConfirmation
-        // later reassigns this same field to Restart for its YES button.
-        RestartFunc = InstantiateRestartConfirmation;
-        ButtonAddListener(PauseMenu[5], Marshal.GetFunctionPointerForDelegate(RestartFunc));
+        // Each button that opens a confirmation keeps its own delegate field, apart from the one
+        // its YES button uses, so neither delegate is collected while native code holds it.
+        RestartConfFunc = InstantiateRestartConfirmation;
+        ButtonAddListener(PauseMenu[5], Marshal.GetFunctionPointerForDelegate(RestartConfFunc));
         PauseMenu[6] = CreateEntity("Button", "Pause Menu");
         Pos = new Vec3(-650, 0, 1);
         Pos = AddVecThrees(Pos, InstPos);
@@ -390,10 +393,8 @@ partial class PauseManager : KL_Script {
         int RL8 = RenderLayer + 3;
         SpriteSetLayer(PauseMenu[8], ref RL8);
         TextSetText(PauseMenu[8], "Main Menu", SubtitleFontSize);
-        // MainMenuFunc and QuitFunc follow the same pattern. Here they open the confirmation, and
-        // the confirmation later reassigns them to the real action.
-        MainMenuFunc = InstantiateMainMenuConfirmation;
-        ButtonAddListener(PauseMenu[8], Marshal.GetFunctionPointerForDelegate(MainMenuFunc));
+        MainMenuConfFunc = InstantiateMainMenuConfirmation;
+        ButtonAddListener(PauseMenu[8], Marshal.GetFunctionPointerForDelegate(MainMenuConfFunc));
         PauseMenu[9] = CreateEntity("Button", "Pause Menu");
         Pos = new Vec3(-650, -300, 1);
         Pos = AddVecThrees(Pos, InstPos);
@@ -403,8 +404,8 @@ partial class PauseManager : KL_Script {
         int RL9 = RenderLayer + 3;
         SpriteSetLayer(PauseMenu[9], ref RL9);
         TextSetText(PauseMenu[9], "Quit", SubtitleFontSize);
-        QuitFunc = InstantiateQuitConfirmation;
-        ButtonAddListener(PauseMenu[9], Marshal.GetFunctionPointerForDelegate(QuitFunc));
+        QuitConfFunc = InstantiateQuitConfirmation;
+        ButtonAddListener(PauseMenu[9], Marshal.GetFunctionPointerForDelegate(QuitConfFunc));
         // The stats panel at x=600 uses the same border trick as the left column, with a 10×14
         // background and a 9.5×13.5 foreground.
         PauseMenu[10] = CreateEntity("PauseMenuBG", "Pause Menu");
@@ -538,8 +539,7 @@ partial class PauseManager : KL_Script {
             int RL4 = RenderLayer + 6;
             SpriteSetLayer(RestartConf[4], ref RL4);
             TextSetText(RestartConf[4], "YES", SubtitleFontSize);
-            // Reuses the RestartFunc field. From here on it holds Restart, the action the YES
-            // button runs.
+            // RestartFunc holds Restart, the action the YES button runs.
             RestartFunc = Restart;
             ButtonAddListener(RestartConf[4], Marshal.GetFunctionPointerForDelegate(RestartFunc));
             RestartConf[5] = CreateEntity("Button", "Pause Menu");
@@ -1060,7 +1060,7 @@ partial class PauseManager : KL_Script {
             int RL4 = RenderLayer + 6;
             SpriteSetLayer(MainMenuConf[4], ref RL4);
             TextSetText(MainMenuConf[4], "YES", SubtitleFontSize);
-            // MainMenuFunc is reassigned to the real action for the YES button.
+            // MainMenuFunc holds the real action for the YES button.
             MainMenuFunc = MainMenu;
             ButtonAddListener(MainMenuConf[4], Marshal.GetFunctionPointerForDelegate(MainMenuFunc));
             MainMenuConf[5] = CreateEntity("Button", "Pause Menu");
@@ -1142,7 +1142,7 @@ partial class PauseManager : KL_Script {
             int RL4 = RenderLayer + 6;
             SpriteSetLayer(QuitConf[4], ref RL4);
             TextSetText(QuitConf[4], "YES", SubtitleFontSize);
-            // QuitFunc is reassigned so YES closes the window.
+            // QuitFunc makes YES close the window.
             QuitFunc = QuitGame;
             ButtonAddListener(QuitConf[4], Marshal.GetFunctionPointerForDelegate(QuitFunc));
             QuitConf[5] = CreateEntity("Button", "Pause Menu");

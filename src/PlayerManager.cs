@@ -466,7 +466,7 @@ public class PlayerManager : KL_Script
     public void RespawnPlayer()
     {
         Vec3 pos = respawnPos;
-        TransformSetPosition(lightPlayer, ref pos);
+        TransformSetPosition(currentPlayer, ref pos);
     }
     public void SwapToLight()
     {

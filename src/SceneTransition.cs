@@ -128,7 +128,6 @@ public class SceneTransition : KL_Script
                 KL_Script.PhysicsDisableGravity(player);
                 KL_Script.TransformSetPosition(player, ref newPlayerPos);
                 KL_Script.ColliderSetActiveStatus(Parent, false);
-                KL_Script.EntityComponentSetEnabled(player, ComponentType.eScript, false);
                 movePlayer = true;
             }
         }
@@ -142,7 +141,17 @@ public class SceneTransition : KL_Script
 
         InputChecks();
         LightTransitions(dt);
+        bool walkingIn = movePlayer;
         PlayerMoveTransition(dt);
+        // Once the walk-in ends, the player is under gravity again, in its fall state until it
+        // lands.
+        if (walkingIn && !movePlayer)
+        {
+            KL_Script.PhysicsEnableGravity(player);
+            KL_Script.EntityGetKLScript(player, out KL_Script script);
+            PlayerMovement movement = (PlayerMovement)script;
+            movement.stateMachine.SetState(movement.fallState);
+        }
 
         // After contact: the music leaves, the win screen's white sprite fades in, and the next
         // scene loads once waitToTransition has passed.

@@ -82,6 +82,9 @@ public class Signiflyer : KL_Script
     
 
     bool collected = false;
+    // Set when the flyer is deleted: one collected before is deleted as it registers, and then
+    // gets this frame's Update all the same.
+    bool deleted = false;
 
     CollectibleManager collectManager;
     PlayerManager playerManager;
@@ -159,6 +162,8 @@ public class Signiflyer : KL_Script
 
     public override void Update(float dt)
     {
+        if (deleted)
+            return;
         TransformGetPosition(Parent, out myPos);
 
         if (!collected)
@@ -364,6 +369,7 @@ public class Signiflyer : KL_Script
     /// </summary>
     public override void Exit()
     {
+        deleted = true;
         DeleteEntity(firstLilGuy);
         DeleteEntity(secondLilGuy);
         DeleteEntity(thirdLilGuy);

@@ -66,6 +66,7 @@ partial class WinScreenManager : KL_Script
 /// pointers made from them.
 /// </summary>
 ButtonListenerDelegate MainMenuFunc;
+ButtonListenerDelegate MainMenuConfFunc;
 ButtonListenerDelegate QuitFunc;
 ButtonListenerDelegate QuitConfFunc;
 ButtonListenerDelegate DestroyQuitConfFunc;
@@ -132,8 +133,8 @@ ButtonListenerDelegate DestroyMainMenuConfFunc;
         ButtonSetActive(MainMenuButton, false);
         TextSetText(MainMenuButton, "Main Menu", 60);
 
-        MainMenuFunc = new ButtonListenerDelegate(InstantiateMainMenuConfirmation);
-        ButtonAddListener(MainMenuButton, Marshal.GetFunctionPointerForDelegate(MainMenuFunc));
+        MainMenuConfFunc = new ButtonListenerDelegate(InstantiateMainMenuConfirmation);
+        ButtonAddListener(MainMenuButton, Marshal.GetFunctionPointerForDelegate(MainMenuConfFunc));
 
         QuitConfFunc = new ButtonListenerDelegate(InstantiateQuitConfirmation);
         ButtonAddListener(QuitButton, Marshal.GetFunctionPointerForDelegate(QuitConfFunc));
@@ -365,8 +366,6 @@ ButtonListenerDelegate DestroyMainMenuConfFunc;
 
             TextSetText(MainMenuConf[4], "YES", SubtitleFontSize);
 
-            // The Main Menu button's delegate field is reused for YES here, so the button's
-            // original delegate is no longer held by this field.
             MainMenuFunc = new ButtonListenerDelegate(BeginFadeOut);
             ButtonAddListener(MainMenuConf[4], Marshal.GetFunctionPointerForDelegate(MainMenuFunc));
 

@@ -25,6 +25,9 @@ public class EndScreenTests
 
         run.Step("click Main Menu").Step("click NO").Step("click Quit");
         Assert.Single(run.Engine.GetEntitiesOf("PauseMenuBG"));
+        // The Main Menu button's listener outlives its dialog and a collection.
+        System.GC.Collect();
+        System.GC.WaitForPendingFinalizers();
         run.Step("click Main Menu").Step("click YES").Frames(40);
         Assert.Empty(run.Engine.GetEntitiesOf("PauseMenuBG"));
         Assert.InRange(run.Engine.GlobalLight, 0.3f, 0.5f);
@@ -61,7 +64,10 @@ public class EndScreenTests
         Assert.True(run.E("Return").ButtonActive);
         Assert.Equal(new Vec3(400, 850, 0), run.E("Quit").Position);
 
-        run.Step("click Return").Step("click NO").Step("click Return").Step("click YES").Step();
+        run.Step("click Return").Step("click NO");
+        System.GC.Collect();
+        System.GC.WaitForPendingFinalizers();
+        run.Step("click Return").Step("click YES").Step();
         Assert.Equal("MainMenu", run.Engine.Scene);
     }
 }

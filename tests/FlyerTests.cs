@@ -37,5 +37,15 @@ public class FlyerTests
         Assert.Equal(new[] { "Flyer1", "Flyer2" }, run.Engine.GetEntitiesOf("Signiflyer").ConvertAll(e => e.Name).ToArray());
         Assert.Equal(1, run.Script<Signiflyer>("Flyer1").ID);
         Assert.Equal(6, run.Engine.GetEntitiesOf("FlyerPart").Count);
+
+        // Coming back right where the collected flyer was doesn't collect it again.
+        run.Engine.PendingScene = "Level2";
+        run.Step();
+        run.Engine.PendingScene = "Level1";
+        run.Step();
+        run.E("LightPlayer").Position = new Vec3(300, -64, 0);
+        run.Frames(3);
+        Assert.Single(run.Lines.FindAll(l => l.Contains("Signiflyer0collected")));
+        Assert.Equal(1UL, run.Engine.Slots[0].Score);
     }
 }

@@ -16,6 +16,10 @@ public class MainMenuTests
         run.Frames(60, "keydown ENTER");
         Assert.True(run.E("PlayButton").ButtonActive);
         Assert.Equal(0f, run.E("PlayButton").Position.x);
+        // Both fades run to their ends.
+        run.Frames(120, "keyup ENTER");
+        Assert.True(run.E("PressKeyPrompt").Color.w < 0.01f);
+        Assert.True(run.E("PlayButton").ButtonColor.w > 0.95f);
 
         run.Frames(40, "click PlayButton");
         Assert.InRange(run.Engine.CameraPos.y, -3000f, -2850f);
@@ -46,6 +50,9 @@ public class MainMenuTests
 
         run.Step("click DeleteButton").Step("click NO");
         Assert.True(File.Exists(Path.Combine(saves, "save2.txt")));
+        // DELETE's listener outlives the dialog and a collection.
+        System.GC.Collect();
+        System.GC.WaitForPendingFinalizers();
         run.Step("click DeleteButton").Step("click YES").Step();
         Assert.False(File.Exists(Path.Combine(saves, "save2.txt")));
         Assert.Equal("EMPTY", run.E("SaveFileLabel2").Text);
@@ -54,6 +61,13 @@ public class MainMenuTests
         run = Menu(saves).Step("click PlayButton").Step("click SaveFileButton3").Step("click StartButton").Frames(220);
         Assert.Equal("Level3", run.Engine.Scene);
         Assert.Equal(3, run.Engine.CurrentSave);
+
+        // Back to the menu through the pause menu and on into the same slot: the menu is not its scene.
+        run.Step("keydown ESCAPE").Step("keyup ESCAPE").Step("click Main Menu").Step("click YES").Step();
+        Assert.Equal("MainMenu", run.Engine.Scene);
+        run.Frames(60, "keydown SPACE").Step("click PlayButton").Step("click SaveFileButton3").Step("click StartButton").Frames(220);
+        Assert.Equal("Level3", run.Engine.Scene);
+        Assert.Equal("Level3", run.Engine.Slots[3].Scene);
     }
 
     [Fact]

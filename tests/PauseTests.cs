@@ -33,6 +33,13 @@ public class PauseTests
         Assert.Equal(1f, run.Engine.TimeScale);
         Assert.Empty(run.Engine.GetEntitiesOf("OptionsButton"));
         Assert.Equal(2, run.Lines.FindAll(l => l.Contains("text TitleText \"PAUSED\"")).Count);
+
+        // With time already stopped (a tooltip open), Esc doesn't pause.
+        run.Engine.TimeScale = 0;
+        run.Step("keydown ESCAPE").Step("keyup ESCAPE");
+        Assert.False(PauseManager.paused);
+        Assert.Empty(run.Engine.GetEntitiesOf("Button"));
+        Assert.Equal(0f, run.Engine.TimeScale);
     }
 
     [Fact]

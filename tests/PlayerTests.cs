@@ -22,6 +22,8 @@ public class PlayerTests
         Assert.Equal("IdleState", run.Script<PlayerMovement>("LightPlayer").stateMachine.GetCurrentStateName());
         run.Frames(120, "keydown A");
         Assert.InRange(light.Position.x, -366f, -360f);
+        // From x 1 the last step over the edge overlaps the floor less in x than in y.
+        light.Position = new Vec3(1, light.Position.y, 0);
         run.Frames(200, "keyup A", "keydown D").Frames(60, "keyup D");
         Assert.True(light.Position.x > 520);
         Assert.InRange(light.Position.y, -580f, -560f);
@@ -38,6 +40,10 @@ public class PlayerTests
         run.Step("keydown SPACE");
         for (int i = 0; i < 60; i++) peak = Math.Max(peak, run.Step().E("LightPlayer").Position.y);
         Assert.True(peak < 50, "went through the ceiling: " + peak);
+
+        // Scraping along the ceiling and leaving it at its end doesn't block the next jump.
+        var scrape = Landed().Frames(45, "keydown A").Step("keyup A").Frames(30, "keydown SPACE", "keydown D").Frames(45, "keyup SPACE", "keyup D");
+        Assert.True(scrape.Step("keydown SPACE").E("LightPlayer").Velocity.y > 0);
     }
 
     [Fact]
@@ -144,6 +150,41 @@ public class PlayerTests
         Vec3 velocity = run.E("LightPlayer").Velocity;
         Assert.InRange(velocity.x / velocity.y, 0.7f, 0.8f);
         Assert.InRange(Math.Sqrt(velocity.x * velocity.x + velocity.y * velocity.y), 1450, 1550);
+    }
+
+    [Fact]
+    public void ALaunchFromTheGroundFliesClearOfTheArmourAndLandsStill()
+    {
+        var run = new Run("player", "Level1");
+        run.Engine.Slots[0].Global["KnightUnlocked"] = "1";
+        run.Engine.Slots[0].Global["LaunchUnlocked"] = "1";
+        run.Frames(30).Frames(120, "mousedown Button2").Step("mouseup Button2");
+        Vec3 knight = run.E("KnightPlayer").Position;
+        run.Step("mouse " + (knight.x - 100) + "," + (knight.y + 400)).Step("mousedown Button1").Step("mouseup Button1").Frames(10);
+        Entity light = run.E("LightPlayer");
+        Assert.True(light.Position.y > knight.y + 100 && light.Position.x < knight.x - 30);
+        // It comes down on the upper floor, not on the armour.
+        run.Frames(150);
+        Assert.InRange(light.Position.y, -80f, -60f);
+        Assert.Equal("IdleState", run.Script<PlayerMovement>("LightPlayer").stateMachine.GetCurrentStateName());
+        Assert.Equal(new Vec3(0, 0, 0), light.Velocity);
+        Vec3 landed = light.Position;
+        run.Frames(30);
+        Assert.Equal(landed, light.Position);
+    }
+
+    [Fact]
+    public void TheKnightFallingOutOfTheLevelDiesOnceAndRespawnsAtTheStart()
+    {
+        var run = new Run("player", "Level1");
+        run.Engine.Slots[0].Global["KnightUnlocked"] = "1";
+        run.Frames(30).Frames(120, "mousedown Button2").Step("mouseup Button2");
+        Entity knight = run.E("KnightPlayer");
+        knight.Position = new Vec3(2500, -2100, 0);
+        run.Frames(300);
+        Assert.Equal(1, PlayerMovement.deathCounter);
+        Assert.InRange(knight.Position.x, -1f, 1f);
+        Assert.InRange(knight.Position.y, -40f, -30f);
     }
 
     [Fact]

@@ -19,20 +19,32 @@ public class TransitionTests
     [Fact]
     public void ArrivingThePlayerIsWalkedInFromTheWayBackWithSoundMutedUntilTheLightsRise()
     {
-        var run = new Run("transitions", "Level1").Frames(110, "keydown D").Step("keyup D");
+        var run = new Run("transitions", "Level1").Frames(88, "keydown D").Frames(5, "keyup D");
         Assert.Equal("Level2", run.Engine.Scene);
-        run.Step();
         Entity light = run.E("LightPlayer");
         Assert.Equal(0f, run.Engine.GroupVolume["SFX"]);
         Assert.InRange(light.Position.x, -400f, -360f);
-        Assert.False(light.Enabled(ComponentType.eScript));
+        Assert.Equal(-40f, light.Position.y);
         run.Frames(30);
         Assert.InRange(light.Position.x, -276f, -250f);
-        Assert.True(light.Enabled(ComponentType.eScript));
         Assert.True(run.E("ToLevel1").ColliderActive);
+        // It arrived above the floor, and lands once the walk-in is over.
+        Assert.InRange(light.Position.y, -70f, -60f);
         run.Frames(50);
         Assert.Equal(1f, run.Engine.GroupVolume["SFX"]);
         run.Frames(20, "keydown D");
         Assert.True(light.Position.x > -200f);
+    }
+
+    [Fact]
+    public void ArrivingWithTheInwardKeyHeldThePlayerWalksInItself()
+    {
+        var run = new Run("transitions", "Level1").Frames(110, "keydown D");
+        Assert.Equal("Level2", run.Engine.Scene);
+        run.Frames(40);
+        Entity light = run.E("LightPlayer");
+        Assert.True(light.Position.x > -200f);
+        Assert.True(run.E("ToLevel1").ColliderActive);
+        Assert.InRange(light.Position.y, -70f, -60f);
     }
 }

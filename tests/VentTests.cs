@@ -29,5 +29,16 @@ public class VentTests
         Assert.Equal(300f, light.LightRadius);
         Assert.True(run.E("VentA").ColliderActive && run.E("VentB").ColliderActive);
         Assert.Same(light, run.Engine.CameraTarget);
+
+        // The round trip: back toward the vent it came out of, then through it and out of side A.
+        run.Frames(20, "keydown A");
+        Assert.True(light.Position.x < 1060);
+        run.Frames(60, "keyup A", "keydown D").Frames(150, "keyup D");
+        Assert.InRange(light.Position.x, 365f, 375f);
+        run.Frames(20, "keydown D");
+        float away = light.Position.x;
+        Assert.True(away > 420);
+        run.Frames(10, "keyup D", "keydown A");
+        Assert.True(light.Position.x < away - 30);
     }
 }

@@ -302,7 +302,9 @@ namespace KLEngine
                 CallWithFile(e, "GameDumpSaveGlobal", slot.Global);
             }
             slot.Dumps[Scene] = dump;
-            slot.Scene = Scene;
+            // A scene whose scripts write nothing into its dump (a menu, the credits, an end
+            // screen) is not recorded as the slot's scene.
+            if (dump.Count > 0) slot.Scene = Scene;
             WriteSlot(CurrentSave);
             foreach (Entity e in Live.Where(x => x.Script != null).ToList()) Call(e, "Exit");
             // A scene asked for during the teardown is not followed.
@@ -549,13 +551,13 @@ namespace KLEngine
             return dx < 0 ? Section.eLeft : Section.eRight;
         }
 
-        // The side each entity was last touched on, so that an Exit reports where the contact was.
+        // The side each entity was touched on when the contact began: Stay and Exit report it too.
         readonly Dictionary<Tuple<Entity, Entity>, Section> lastSections = new Dictionary<Tuple<Entity, Entity>, Section>();
 
         public Section SectionFor(Entity parent, Entity other)
         {
-            Section last;
-            if (!Overlap(parent, other) && lastSections.TryGetValue(Tuple.Create(parent, other), out last)) return last;
+            Section first;
+            if (lastSections.TryGetValue(Tuple.Create(parent, other), out first)) return first;
             return SectionOf(parent, other);
         }
 
@@ -568,10 +570,11 @@ namespace KLEngine
                 {
                     Entity a = colliders[i], b = colliders[j];
                     if (a == b || a.ColliderKind != ColliderType.eDynamic) continue;
-                    if (b.ColliderKind == ColliderType.eDynamic && j < i) continue;
+                    // Two dynamic colliders (the light and the armour) pass through each other.
+                    if (b.ColliderKind == ColliderType.eDynamic) continue;
                     if (Overlap(a, b)) now.Add(Tuple.Create(a, b));
                 }
-            foreach (var pair in now)
+            foreach (var pair in now.Where(p => !contacts.Contains(p)))
             {
                 lastSections[pair] = SectionOf(pair.Item1, pair.Item2);
                 lastSections[Tuple.Create(pair.Item2, pair.Item1)] = SectionOf(pair.Item2, pair.Item1);
@@ -587,10 +590,11 @@ namespace KLEngine
             contacts.UnionWith(now);
         }
 
+        // A contact that ends is reported even to a script that is off, so its flags don't stay set.
         void Touch(Tuple<Entity, Entity> pair, string method)
         {
             foreach (var side in new[] { Tuple.Create(pair.Item1, pair.Item2), Tuple.Create(pair.Item2, pair.Item1) })
-                if (!side.Item1.Deleted && !side.Item2.Deleted && side.Item1.Enabled(ComponentType.eScript))
+                if (!side.Item1.Deleted && !side.Item2.Deleted && (side.Item1.Enabled(ComponentType.eScript) || method == "OnCollisionExit"))
                     Call(side.Item1, method, side.Item2.Id);
         }
 

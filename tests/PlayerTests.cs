@@ -6,6 +6,15 @@ public class PlayerTests
 {
     static Run Landed() { return new Run("player", "Level1").Frames(30); }
 
+    /// <summary>The knight unlocked from the save, and the light recalled into it.</summary>
+    static Run AsTheKnight(bool launchUnlocked)
+    {
+        var run = new Run("player", "Level1");
+        run.Engine.Slots[0].Global["KnightUnlocked"] = "1";
+        if (launchUnlocked) run.Engine.Slots[0].Global["LaunchUnlocked"] = "1";
+        return run.Frames(30).Frames(120, "mousedown Button2").Step("mouseup Button2");
+    }
+
     static float PeakAfterJump(int holdFrames)
     {
         var run = Landed().Step("keydown SPACE").Frames(holdFrames).Step("keyup SPACE");
@@ -132,10 +141,7 @@ public class PlayerTests
     [Fact]
     public void TheKnightThrowsTheLightAlongTheMouseInSlowMotionWhenAirborne()
     {
-        var run = new Run("player", "Level1");
-        run.Engine.Slots[0].Global["KnightUnlocked"] = "1";
-        run.Engine.Slots[0].Global["LaunchUnlocked"] = "1";
-        run.Frames(30).Frames(120, "mousedown Button2").Step("mouseup Button2");
+        var run = AsTheKnight(true);
         var manager = run.Script<PlayerManager>("PlayerManager");
         Assert.Equal(PlayerManager.PlayerMode.Knight, manager.playerMode);
 
@@ -155,10 +161,7 @@ public class PlayerTests
     [Fact]
     public void ALaunchFromTheGroundFliesClearOfTheArmourAndLandsStill()
     {
-        var run = new Run("player", "Level1");
-        run.Engine.Slots[0].Global["KnightUnlocked"] = "1";
-        run.Engine.Slots[0].Global["LaunchUnlocked"] = "1";
-        run.Frames(30).Frames(120, "mousedown Button2").Step("mouseup Button2");
+        var run = AsTheKnight(true);
         Vec3 knight = run.E("KnightPlayer").Position;
         run.Step("mouse " + (knight.x - 100) + "," + (knight.y + 400)).Step("mousedown Button1").Step("mouseup Button1").Frames(10);
         Entity light = run.E("LightPlayer");
@@ -176,9 +179,7 @@ public class PlayerTests
     [Fact]
     public void TheKnightFallingOutOfTheLevelDiesOnceAndRespawnsAtTheStart()
     {
-        var run = new Run("player", "Level1");
-        run.Engine.Slots[0].Global["KnightUnlocked"] = "1";
-        run.Frames(30).Frames(120, "mousedown Button2").Step("mouseup Button2");
+        var run = AsTheKnight(false);
         Entity knight = run.E("KnightPlayer");
         knight.Position = new Vec3(2500, -2100, 0);
         run.Frames(300);

@@ -105,12 +105,13 @@ public class CollectibleManager : KL_Script
                 if (DeserializeInt(readFile, i.ToString()) == 0)
                 {
                     disallowedsigniflyers.Add(i);
-                    // Deletes signiflyers already registered, while later registrations are
-                    // blocked through the disallowed list.
+                    // Deletes signiflyers already registered and marks them collected, while later
+                    // registrations are blocked through the disallowed list.
                     for (int j = 0; j < signiflyers.Count; j++)
                     {
                         if (signiflyers[j].ID == i)
                         {
+                            signiflyersExistance[i] = 0;
                             DeleteEntity(signiflyers[j].Parent);
                         }
                     }

@@ -121,8 +121,8 @@ class FallingOtherLight : KL_Script
         {
             offsetPos.y -= dt * fallSpeedY;
             offsetPos.x -= dt * fallSpeedX;
-            // The offset grows from zero and is added to the position captured at spawn, so the
-            // star moves steadily from where it appeared.
+            // The offset grows from zero and is added to the position read this frame, so the
+            // star speeds up as it falls.
             Vec3 newPos = startPos + offsetPos;
             TransformSetPosition(Parent, ref newPos);
 

@@ -181,7 +181,7 @@ public abstract class KL_Script
     [MethodImpl(MethodImplOptions.InternalCall)] public extern static void EntitySetParent(IntPtr entity, IntPtr parent);
     [MethodImpl(MethodImplOptions.InternalCall)] public extern static IntPtr EntityGetParent(IntPtr entity);
     [MethodImpl(MethodImplOptions.InternalCall)] public extern static IntPtr EntityGetRootParent(IntPtr entity);
-    [MethodImpl(MethodImplOptions.InternalCall)] public extern void EntityRemoveParent(IntPtr entity);
+    [MethodImpl(MethodImplOptions.InternalCall)] public extern static void EntityRemoveParent(IntPtr entity);
 	[MethodImpl(MethodImplOptions.InternalCall)] public extern static IntPtr[] EntityGetAllChildren(IntPtr entity);
 
 	[MethodImpl(MethodImplOptions.InternalCall)] public extern static void AnimationPlaySequence(IntPtr parent,string Sequence);
@@ -291,7 +291,7 @@ public abstract class KL_Script
 	[MethodImpl(MethodImplOptions.InternalCall)] public extern static void LightSourceGetConeRadius(IntPtr Entity, out float output);
 	[MethodImpl(MethodImplOptions.InternalCall)] public extern static void LightSourceGetConePower(IntPtr Entity, out float output);
 	[MethodImpl(MethodImplOptions.InternalCall)] public extern static void LightSourceGetConeAngleWidth(IntPtr Entity, out float output);
-	[MethodImpl(MethodImplOptions.InternalCall)] public extern static void LightSourceGetConeColor(IntPtr Entity, out float output);
+	[MethodImpl(MethodImplOptions.InternalCall)] public extern static void LightSourceGetConeColor(IntPtr Entity, out Vec4 output);
 	[MethodImpl(MethodImplOptions.InternalCall)] public extern static void LightSourceGetLightRadius(IntPtr Entity, out float output);
 	[MethodImpl(MethodImplOptions.InternalCall)] public extern static void LightSourceGetLightPower(IntPtr Entity, out float output);
 	[MethodImpl(MethodImplOptions.InternalCall)] public extern static void LightSourceGetLightColor(IntPtr Entity, out Vec4 output);

@@ -55,9 +55,9 @@ class PlayTimeDisplay : KL_Script
         else
             TextSetText(Parent, "", 0);
         
-        // This block runs after the pause block and overwrites its text. With speedrun on or on
-        // the win screen it hides the timer while paused; otherwise it clears the text only when
-        // not paused, so the pause block's timer stays.
+        // This block runs after the pause block. With speedrun on or on the win screen it shows the
+        // timer whether paused or not; otherwise it clears the text only when not paused, so the
+        // pause block's timer stays.
         if (PauseManager.Speedrun == 1 || scene == "WinScreen")
         {
             playtime = SaveGetPlayTime();
@@ -76,10 +76,7 @@ class PlayTimeDisplay : KL_Script
             milliseconds += (playtime % 1000).ToString();
 
             string timerToDisplay = hours + ":" + minutes + ":" + seconds + "." + milliseconds;
-            if (!PauseManager.paused)
-                TextSetText(Parent, timerToDisplay, 40);
-            else
-                TextSetText(Parent, "", 0);
+            TextSetText(Parent, timerToDisplay, 40);
 
             Vec3 camPos = CameraGetPos();
             camPos.x -= xOffset;

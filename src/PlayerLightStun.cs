@@ -62,6 +62,9 @@ class PlayerLightStun : KL_Script
 
             stunTimer = stunCooldown;
             preStun = true;
+            // A restore still running from the last stun ends, so this stun spawns its own entity.
+            stun = false;
+            stunExists = false;
         }
         if(stunTimer > 0)
         {

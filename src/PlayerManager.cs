@@ -400,10 +400,10 @@ public class PlayerManager : KL_Script
         if (sceneName == "Level1")
         {
             string prevScene = GetPrevSceneName();
-            if (prevScene == "Intro")
+            if (prevScene == "Intro" && !playedIntro)
             {
-                // On the first entry to Level1 from Intro, the camera target is left unset here.
-                // Intro() sets it later.
+                // On the first entry to Level1 from Intro, the camera target is left unset here
+                // until the hover is over. Intro() sets it later.
                 PhysicsDisableGravity(lightPlayer);
                 TransformSetPosition(lightPlayer, ref introOffsetPos);
                 countdown = stayinairplease;
@@ -503,7 +503,8 @@ public class PlayerManager : KL_Script
 
         if (!PauseManager.paused)
         {
-            if (InputGetMouseButtonDown(launchButton))
+            // An aim whose release was missed while paused carries on with its arrow.
+            if (InputGetMouseButtonDown(launchButton) && !holdingLaunch)
             {
                 SoundPlay("(LaunchReady)Weapons, Armor, Chain, Soldier, Movement, Metal, Pitched Down 02 SND69108", "SFX", false, 1);
                 lightThrowArrow = CreateEntity("LightThrowArrow", "csharpobjects");
@@ -605,7 +606,8 @@ public class PlayerManager : KL_Script
     public void Intro()
     {
         KL_Info("SET LIGHT");
-        CameraSetTarget(lightPlayer);
+        // Each body's first landing calls this, so the camera goes to the body in control.
+        CameraSetTarget(currentPlayer);
         CameraSetFollowMouse(true);
     }
 

@@ -162,6 +162,7 @@ class Recall : KL_Script
             if (GetEntityByTag("KnightPlayer") == IntPtr.Zero)
             {
                 KL_Info("Recall Taret not found");
+                recalling = false;
                 return;
             }
 
@@ -169,6 +170,7 @@ class Recall : KL_Script
             if (parentptr == IntPtr.Zero)
             {
                 KL_Info("Player Root not found");
+                recalling = false;
                 return;
             }
 
@@ -257,6 +259,7 @@ class Recall : KL_Script
         if (GetEntityByTag("KnightPlayer") == IntPtr.Zero)
         {
             KL_Info("Recall Taret not found");
+            recalling = false;
             return;
         }
 
@@ -264,6 +267,7 @@ class Recall : KL_Script
         if (parentptr == IntPtr.Zero)
         {
             KL_Info("Player Root not found");
+            recalling = false;
             return;
         }
 

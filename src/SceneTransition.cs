@@ -253,13 +253,13 @@ public class SceneTransition : KL_Script
 
     void LightTransitions(float dt)
     {
-        // Frames longer than 1/30 s skip the fade-in, so a slow first frame after loading cannot
-        // jump the lights up.
-        if (lightTransOn == true&&dt<0.03333333f)
+        // Frames longer than 1/30 s step the fade-in as 1/30 s, so a slow first frame after
+        // loading cannot jump the lights up.
+        if (lightTransOn == true)
         {
             // lightTransIn grows by 0.01 every frame, so the fade speeds up. At dt 0.016 the first
             // step moves power 0.016 * 0.21, about 0.3% of the way to 1.
-            power = Lerp(power, 1, dt * (lightTransIn += 0.010f));
+            power = Lerp(power, 1, Math.Min(dt, 0.03333333f) * (lightTransIn += 0.010f));
             KL_Script.LightSetGlobalPowerPrecent(power);
             if (power > 0.1f)
             {

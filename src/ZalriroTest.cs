@@ -99,6 +99,7 @@ class ZalriroTest : KL_Script
       }
     }
 
+    Movement(dt);
     DumbStun(dt);
 
     if (Dead && KL_Script.InputGetMouseButtonDown(MouseButton.Button1))
@@ -148,6 +149,9 @@ class ZalriroTest : KL_Script
     {
       stunTimer = stunCooldown;
       preStun = true;
+      // A restore still running from the last stun ends, so this stun spawns its own light.
+      stun = false;
+      stunExists = false;
     }
 
     if (stunTimer > 0)
@@ -233,7 +237,8 @@ class ZalriroTest : KL_Script
       isGrounded = true;
     }
 
-    if (tag == "Hazard")
+    // A hazard touched while already dead doesn't open a second pop-up.
+    if (tag == "Hazard" && !Dead)
     {
       Dead = true;
       // Death uses the full jumpForce (1300), twice the normal jump velocity.

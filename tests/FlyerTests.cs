@@ -47,5 +47,12 @@ public class FlyerTests
         run.Frames(3);
         Assert.Single(run.Lines.FindAll(l => l.Contains("Signiflyer0collected")));
         Assert.Equal(1UL, run.Engine.Slots[0].Score);
+
+        // A save read after the flyers registered deletes Flyer1 and keeps it collected.
+        run.Engine.Slots[0].Dumps["Level1"]["1"] = "0";
+        run.Engine.DumpRead(false);
+        run.Engine.PendingScene = "Level2";
+        run.Step();
+        Assert.Equal("0", run.Engine.Slots[0].Dumps["Level1"]["1"]);
     }
 }

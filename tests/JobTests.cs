@@ -84,6 +84,8 @@ public class JobTests
         PauseManager.Speedrun = 1;
         run.Step();
         Assert.StartsWith("01:02:03.", display.Text);
+        run.Step("keydown ESCAPE").Step("keyup ESCAPE");
+        Assert.StartsWith("01:02:03.", display.Text);
         PauseManager.Speedrun = 0;
     }
 
@@ -119,6 +121,15 @@ public class JobTests
         run.Step("mousedown Button1");
         Assert.Equal(1f, run.Engine.TimeScale);
         Assert.Equal(200f, run.E("Zalriro").Position.x);
+        // Both parts of the hazard were touched at once; no second pop-up is left behind.
+        Assert.Empty(run.Engine.GetEntitiesOf("TooltipBG"));
+
+        // Past the cooldown, while the first stun's power is still coming back.
+        run.Step("mouseup Button1").Frames(200).Step("mousedown Button1").Frames(30, "mouseup Button1");
+        Assert.Equal("stun2", run.E("stun2").Tag);
+
+        // Holding W jumps.
+        Assert.True(new Run("jobs", "Zalriro").Frames(5, "keydown W").E("Zalriro").Position.y > -60f);
     }
 
     [Fact]

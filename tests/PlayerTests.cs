@@ -201,12 +201,16 @@ public class PlayerTests
         Assert.Single(run.Lines.FindAll(l => l.Contains("sound StunPowerUp")));
         run.Frames(160, "mouseup Button1").Step("mousedown Button1");
         Assert.Equal(2, run.Lines.FindAll(l => l.Contains("sound StunPowerUp")).Count);
+        // The first stun's power is still coming back; the second spawns its own stun.
+        run.Frames(30, "mouseup Button1");
+        Assert.Equal("stun2", run.E("stun2").Tag);
     }
 
     [Fact]
     public void ArrivingFromTheIntroTheLightHoversThenDropsAndItsLandingStartsTheLevel()
     {
         var run = new Run("player", "Intro");
+        run.Engine.Slots[0].Global["KnightUnlocked"] = "1";
         run.Engine.PendingScene = "Level1";
         run.Frames(40);
         Entity light = run.E("LightPlayer");
@@ -219,5 +223,10 @@ public class PlayerTests
         Assert.Same(light, run.Engine.CameraTarget);
         run.Frames(20, "keydown D");
         Assert.True(light.Position.x > 50);
+        // Later swaps move the camera as usual.
+        run.Frames(120, "keyup D", "mousedown Button2").Step("mouseup Button2");
+        Assert.Same(run.E("KnightPlayer"), run.Engine.CameraTarget);
+        run.Frames(5, "mousedown Button2").Step("mouseup Button2");
+        Assert.Same(light, run.Engine.CameraTarget);
     }
 }

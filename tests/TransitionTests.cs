@@ -34,6 +34,14 @@ public class TransitionTests
         Assert.Equal(1f, run.Engine.GroupVolume["SFX"]);
         run.Frames(20, "keydown D");
         Assert.True(light.Position.x > -200f);
+
+        // At 30 frames a second the lights rise too.
+        run = new Run("transitions", "Level1");
+        run.Engine.Dt = 1 / 30f;
+        run.Frames(45, "keydown D").Frames(150, "keyup D");
+        Assert.Equal("Level2", run.Engine.Scene);
+        Assert.Equal(1f, run.Engine.GlobalLight);
+        Assert.Equal(1f, run.Engine.GroupVolume["SFX"]);
     }
 
     [Fact]

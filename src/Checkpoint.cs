@@ -286,9 +286,9 @@ public class Checkpoint : KL_Script
     /// </summary>
     public float CheckVecDist(Vec3 posA, Vec3 posB)
     {
-        float temp1 = posA.x - posB.x;
-        float temp2 = posA.y - posB.y;
-        return (float)Math.Sqrt((temp1 * temp1) + (temp2 * temp2));
+        float dx = posA.x - posB.x;
+        float dy = posA.y - posB.y;
+        return (float)Math.Sqrt((dx * dx) + (dy * dy));
     }
 
     public override void Exit()

@@ -21,7 +21,7 @@ public class CollectibleManager : KL_Script
         Parent = parent;
 
         // The running total starts from the current save's score, so it counts across levels.
-        signiflyerCount = (int)GetSaveInfo(GetCurrentSave()).mScore; ;
+        signiflyerCount = (int)GetSaveInfo(GetCurrentSave()).mScore;
         KL_Info("sig count = " + signiflyerCount.ToString());
     }
 
@@ -80,9 +80,9 @@ public class CollectibleManager : KL_Script
     {
         // "Size" is written first; GameDumpRead uses it to bound its loop over keys "0".."Size-1".
         SaveAddInt(writeFile, "Size", signiflyersExistance.Count);
-        foreach (KeyValuePair<int, int> str in signiflyersExistance)
+        foreach (KeyValuePair<int, int> entry in signiflyersExistance)
         {
-            SaveAddInt(writeFile, str.Key.ToString(), str.Value);
+            SaveAddInt(writeFile, entry.Key.ToString(), entry.Value);
         }
 
     }

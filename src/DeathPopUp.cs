@@ -42,39 +42,38 @@ class DeathPopUp : KL_Script
         // Every piece is placed relative to the camera position so the popup shows over the
         // current view wherever the player died.
         PopUp[0] = CreateEntity("TooltipBG", "DeathPopUp");
-        Vec3 temp = new Vec3(0f, 0f, 1f);
-        temp = AddVecThrees(temp, InstPos);
-        TransformSetPosition(PopUp[0], ref temp);
-        Vec3 temp1 = new Vec3(30f, 17f, 1f);
-        TransformSetScale(PopUp[0], ref temp1);
-        int temp2 = RenderLayer;
-        SpriteSetLayer(PopUp[0], ref temp2);
+        Vec3 bgPos = new Vec3(0f, 0f, 1f);
+        bgPos = AddVecThrees(bgPos, InstPos);
+        TransformSetPosition(PopUp[0], ref bgPos);
+        Vec3 bgScale = new Vec3(30f, 17f, 1f);
+        TransformSetScale(PopUp[0], ref bgScale);
+        SpriteSetLayer(PopUp[0], ref RenderLayer);
 
         PopUp[1] = CreateEntity("TooltipFG", "DeathPopUp");
-        Vec3 tempFG = new Vec3(0f, 0f, 1f);
-        tempFG = AddVecThrees(tempFG, InstPos);
-        TransformSetPosition(PopUp[1], ref tempFG);
+        Vec3 fgPos = new Vec3(0f, 0f, 1f);
+        fgPos = AddVecThrees(fgPos, InstPos);
+        TransformSetPosition(PopUp[1], ref fgPos);
         // The foreground is half a unit smaller than the background and one layer above it,
         // leaving a thin border of the background visible.
-        Vec3 temp1FG = new Vec3(29.5f, 16.5f, 1f);
-        TransformSetScale(PopUp[1], ref temp1FG);
-        int temp2FG = RenderLayer + 1;
-        SpriteSetLayer(PopUp[1], ref temp2FG);
+        Vec3 fgScale = new Vec3(29.5f, 16.5f, 1f);
+        TransformSetScale(PopUp[1], ref fgScale);
+        int fgLayer = RenderLayer + 1;
+        SpriteSetLayer(PopUp[1], ref fgLayer);
 
         PopUp[2] = CreateEntity("TooltipText", "DeathPopUp");
-        Vec3 temp3 = new Vec3(0, 150, 1);
-        temp3 = AddVecThrees(temp3, InstPos);
-        TransformSetPosition(PopUp[2], ref (temp3));
-        int temp32 = RenderLayer + 2;
-        SpriteSetLayer(PopUp[2], ref temp32);
+        Vec3 titlePos = new Vec3(0, 150, 1);
+        titlePos = AddVecThrees(titlePos, InstPos);
+        TransformSetPosition(PopUp[2], ref titlePos);
+        int titleLayer = RenderLayer + 2;
+        SpriteSetLayer(PopUp[2], ref titleLayer);
         TextSetText(PopUp[2], "YOU DIED", 160);
 
         PopUp[3] = CreateEntity("TooltipText", "DeathPopUp");
-        Vec3 temp4 = new Vec3(0, -150, 1);
-        temp4 = AddVecThrees(temp4, InstPos);
-        TransformSetPosition(PopUp[3], ref (temp4));
-        int temp42 = RenderLayer + 2;
-        SpriteSetLayer(PopUp[3], ref temp42);
+        Vec3 hintPos = new Vec3(0, -150, 1);
+        hintPos = AddVecThrees(hintPos, InstPos);
+        TransformSetPosition(PopUp[3], ref hintPos);
+        int hintLayer = RenderLayer + 2;
+        SpriteSetLayer(PopUp[3], ref hintLayer);
         TextSetText(PopUp[3], "Left-click to respawn on your last checkpoint", 40);
 
         // The current time scale is saved before pausing so DestroyPopUp can restore it rather

@@ -12,7 +12,7 @@ class Door : KL_Script
     private float waitTime = 0.1f;
     string tag;
     int tagNum;
-    bool victoryRoyale;
+    bool opened;
 
     Vec3 playerPos;
     IntPtr playerEntity;
@@ -99,7 +99,7 @@ class Door : KL_Script
         if (!done && myLamp != IntPtr.Zero && isLit(myLamp))
         {
             done = true;
-            victoryRoyale = true;
+            opened = true;
             moveDoor = true;
             camParent = Parent;
             CameraSetTarget(camParent);
@@ -145,10 +145,9 @@ class Door : KL_Script
     {
         Vec3 doorPos;
         TransformGetPosition(Entity, out doorPos);
-        Vec3 dPos = EndPos;
         // Passing dt as t moves the door a fraction of the remaining distance per frame, an
         // ease-out that slows as it nears EndPos.
-        Vec3 newPos = LerpPosition(doorPos, dPos, dt);
+        Vec3 newPos = LerpPosition(doorPos, EndPos, dt);
         TransformSetPosition(Entity, ref newPos);
 
         // The camera shakes on every frame the door moves.
@@ -173,23 +172,23 @@ class Door : KL_Script
         Vec3 aPos;
         TransformGetPosition(objectA, out aPos);
 
-        float temp1 = aPos.x - point.x;
-        float temp2 = aPos.y - point.y;
-        return (float)Math.Sqrt((temp1 * temp1) + (temp2 * temp2));
+        float dx = aPos.x - point.x;
+        float dy = aPos.y - point.y;
+        return (float)Math.Sqrt((dx * dx) + (dy * dy));
     }
 
     public void GameDumpRead(IntPtr ReadFile)
     {
         // Any stored value other than 1 reads as closed; a door loaded as open is also marked
         // done.
-        victoryRoyale = DeserializeInt(ReadFile, "Door" + tagNum.ToString() + "Open") == 1;
+        opened = DeserializeInt(ReadFile, "Door" + tagNum.ToString() + "Open") == 1;
 
-        done = victoryRoyale;
+        done = opened;
     }
 
     public void GameDumpSave(IntPtr WriteFile)
     {
-        SaveAddInt(WriteFile, "Door" + tagNum.ToString() + "Open", victoryRoyale ? 1 : 0);
+        SaveAddInt(WriteFile, "Door" + tagNum.ToString() + "Open", opened ? 1 : 0);
     }
 
     public override void Exit()

@@ -9,11 +9,11 @@ partial class EnvLightManager : KL_Script
     /// </summary>
     void LetThereBeLight()
     {
-        if (!doStuff)
+        if (!coloursPending)
         {
             return;
         }
-        doStuff = false;
+        coloursPending = false;
 
         for (int i = 1; i <= doorAmount; i++)
         {

@@ -6,7 +6,7 @@ partial class EnvLightManager : KL_Script
     /// Collects the level's checkpoints once after load; LetThereBeLight runs each frame.
     /// </summary>
     int doorAmount = 10;
-    bool doStuff = true;
+    bool coloursPending = true;
     Vec4 doorColor = new Vec4(0.9098039f, 0.5647059f, 0.019607844f, 1f);
     Vec4 hazardColor = new Vec4(0.8117647f, 0.07058824f, 0.34901962f, 1f); //CF1259
     Vec4 interactableColor = new Vec4(0.0f, 0.49019608f, 0.0f, 1f); //Green

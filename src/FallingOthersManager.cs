@@ -87,19 +87,19 @@ class FallingOthersManager : KL_Script
         // Adding 330 shifts the range of x from -1100..1100 to -770..1430, biasing spawns to the
         // right.
         Vec3 pos = new Vec3(RangeInt(-randRange, randRange) + (randRange * 0.3f), yPos, 0);//the added offset is so randomness is biased to one direction
-        IntPtr er = CreateEntity("FallingOtherLight", "FallingLights");
-        TransformSetScale(er, ref bigSize);
-        TransformSetPosition(er, ref pos);
+        IntPtr star = CreateEntity("FallingOtherLight", "FallingLights");
+        TransformSetScale(star, ref bigSize);
+        TransformSetPosition(star, ref pos);
         // Setting the tag lets the new star read its spawn position and size on its first update.
-        EntitySetTag(er, bigLightTag);
+        EntitySetTag(star, bigLightTag);
     }
     public void SpawnSmall()
     {
         Vec3 pos = new Vec3(RangeInt(-randRange, randRange) + (randRange * 0.3f), yPos, 0);
-        IntPtr er = CreateEntity("FallingOtherLightS", "FallingLights");
-        TransformSetScale(er, ref smallSize);
-        TransformSetPosition(er, ref pos);
-        EntitySetTag(er, smallLightTag);
+        IntPtr star = CreateEntity("FallingOtherLightS", "FallingLights");
+        TransformSetScale(star, ref smallSize);
+        TransformSetPosition(star, ref pos);
+        EntitySetTag(star, smallLightTag);
     }
 
     public override void Exit()

@@ -23,7 +23,7 @@ public abstract class KL_Script
     /// listener is registered.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    protected delegate void EventListenerDelegate<Eventtype>(Eventtype evend);
+    protected delegate void EventListenerDelegate<Eventtype>(Eventtype eventData);
 
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     protected delegate void SliderListenerDelegate(float value);
@@ -410,5 +410,5 @@ public abstract class KL_Script
     /// Gives back the managed script attached to the entity, typed as the base class. Cast it to
     /// the concrete script type before using its own members.
     /// </summary>
-    [MethodImpl(MethodImplOptions.InternalCall)] public extern static void EntityGetKLScript(IntPtr entity,out KL_Script klscipt);
+    [MethodImpl(MethodImplOptions.InternalCall)] public extern static void EntityGetKLScript(IntPtr entity,out KL_Script klscript);
 }

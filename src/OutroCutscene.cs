@@ -229,16 +229,16 @@ partial class OutroCutscene : KL_Script
         if (startFade)
         {
             // fade out
-            SpriteGetColor(Parent, out Vec4 a);
+            SpriteGetColor(Parent, out Vec4 fadeColor);
             // Exponential approach: each frame removes dt*fadeMult of the remaining alpha, so it
             // never reaches 0 exactly. The 0.01 cutoff below snaps it to fully transparent.
-            a.w = Lerp(a.w, 0, dt * fadeMult);
-            SpriteSetColor(Parent, ref a);
+            fadeColor.w = Lerp(fadeColor.w, 0, dt * fadeMult);
+            SpriteSetColor(Parent, ref fadeColor);
 
-            if (a.w <= 0.01f)
+            if (fadeColor.w <= 0.01f)
             {
-                Vec4 thing = new Vec4(0, 0, 0, 0);
-                SpriteSetColor(Parent, ref thing);
+                Vec4 transparent = new Vec4(0, 0, 0, 0);
+                SpriteSetColor(Parent, ref transparent);
                 startFade = false;
             }
         }
@@ -254,12 +254,12 @@ partial class OutroCutscene : KL_Script
 
         if (move)
         {
-            TransformGetPosition(fakePlayer, out Vec3 b);
-            b.x = Lerp(b.x, endingPos.x, dt * moveToEndSpeed);
-            TransformSetPosition(fakePlayer, ref b);
+            TransformGetPosition(fakePlayer, out Vec3 playerPos);
+            playerPos.x = Lerp(playerPos.x, endingPos.x, dt * moveToEndSpeed);
+            TransformSetPosition(fakePlayer, ref playerPos);
             // The lerp only approaches endingPos asymptotically, so the walk is treated as
             // finished within 5 units, and this is what starts the camera timer.
-            if (b.x > endingPos.x - 5)
+            if (playerPos.x > endingPos.x - 5)
             {
                 camTimer = waitToCam;
                 move = false;
@@ -281,11 +281,11 @@ partial class OutroCutscene : KL_Script
             // dtMult grows by elapsed time, so the pan accelerates. After 2 seconds the factor is
             // 0.2*3 = 0.6 of the remaining distance per second.
             dtMult += dt;
-            TransformGetPosition(camFollowTarget, out Vec3 c);
+            TransformGetPosition(camFollowTarget, out Vec3 camPos);
             // Pans toward y = 1200, which is where the results text, buttons and InstPos dialogs
             // are placed.
-            c.y = Lerp(c.y, 1200, dt * (camMoveSpeed * dtMult));
-            TransformSetPosition(camFollowTarget, ref c);
+            camPos.y = Lerp(camPos.y, 1200, dt * (camMoveSpeed * dtMult));
+            TransformSetPosition(camFollowTarget, ref camPos);
         }
 
 
@@ -555,11 +555,11 @@ partial class OutroCutscene : KL_Script
     }
     public Vec3 AddVecThrees(Vec3 a, Vec3 b)
         {
-        float c = a.x + b.x;
-        float d = a.y + b.y;
-        float e = a.z + b.z;
+        float x = a.x + b.x;
+        float y = a.y + b.y;
+        float z = a.z + b.z;
             
-        return new Vec3(c, d, e);
+        return new Vec3(x, y, z);
     }
 
 

@@ -124,12 +124,12 @@ partial class PauseManager : KL_Script {
     public IntPtr ControlsMenuBG = IntPtr.Zero;
     public IntPtr ControlsMenuFG = IntPtr.Zero;
     public IntPtr ControlsMenuLabel = IntPtr.Zero;
-    public IntPtr TEMPControlsTextA = IntPtr.Zero;
-    public IntPtr TEMPControlsTextB = IntPtr.Zero;
-    public IntPtr TEMPControlsTextC = IntPtr.Zero;
-    public IntPtr TEMPControlsTextD = IntPtr.Zero;
-    public IntPtr TEMPControlsTextE = IntPtr.Zero;
-    public IntPtr TEMPControlsTextF = IntPtr.Zero;
+    public IntPtr ControlsTextA = IntPtr.Zero;
+    public IntPtr ControlsTextB = IntPtr.Zero;
+    public IntPtr ControlsTextC = IntPtr.Zero;
+    public IntPtr ControlsTextD = IntPtr.Zero;
+    public IntPtr ControlsTextE = IntPtr.Zero;
+    public IntPtr ControlsTextF = IntPtr.Zero;
 
     public List<IntPtr> MainMenuConf = new List<IntPtr>();
     public IntPtr MainMenuConfBG = IntPtr.Zero;
@@ -214,12 +214,12 @@ partial class PauseManager : KL_Script {
         ControlsMenu.Add(ControlsMenuBG);
         ControlsMenu.Add(ControlsMenuFG);
         ControlsMenu.Add(ControlsMenuLabel);
-        ControlsMenu.Add(TEMPControlsTextA);
-        ControlsMenu.Add(TEMPControlsTextB);
-        ControlsMenu.Add(TEMPControlsTextC);
-        ControlsMenu.Add(TEMPControlsTextD);
-        ControlsMenu.Add(TEMPControlsTextE);
-        ControlsMenu.Add(TEMPControlsTextF);
+        ControlsMenu.Add(ControlsTextA);
+        ControlsMenu.Add(ControlsTextB);
+        ControlsMenu.Add(ControlsTextC);
+        ControlsMenu.Add(ControlsTextD);
+        ControlsMenu.Add(ControlsTextE);
+        ControlsMenu.Add(ControlsTextF);
 
         MainMenuConf.Add(MainMenuConfBG);
         MainMenuConf.Add(MainMenuConfFG);

@@ -345,17 +345,17 @@ public class PlayerManager : KL_Script
     public void KeyPressedEvent(KL_KeyPressedEvent keyEvent)
     {
     }
-    public void MouseButtonPressedEvent(KL_MouseButtonPressedEvent keyEvent)
+    public void MouseButtonPressedEvent(KL_MouseButtonPressedEvent mouseEvent)
     {
         // Swapping back is triggered only from knight mode. Pressing the swap button as the light
         // player does nothing here.
-        if (playerMode == PlayerMode.Knight && keyEvent.MouseButton == swapButton)
+        if (playerMode == PlayerMode.Knight && mouseEvent.MouseButton == swapButton)
         {
             swappingToLight = true;
             SwapToLight();
         }
     }
-    public void MouseButtonReleasedEvent(KL_MouseButtonReleasedEvent keyEvent)
+    public void MouseButtonReleasedEvent(KL_MouseButtonReleasedEvent mouseEvent)
     {
         // Any mouse release clears the flag, whatever the button, so swappingToLight is true only
         // while a press is held.
@@ -517,12 +517,12 @@ public class PlayerManager : KL_Script
             }
             if (holdingLaunch)
             {
-                string c = knightMovement.stateMachine.GetCurrentStateName();
+                string stateName = knightMovement.stateMachine.GetCurrentStateName();
                 if (!PauseManager.paused)
                 {
                     // Aiming in mid-air (fall or jump) slows time to 0.2, and aiming on the ground
                     // runs at normal speed. Any other state leaves the time scale unchanged.
-                    switch (c)
+                    switch (stateName)
                     {
                         default:
                             break;

@@ -94,7 +94,7 @@ public class PlayerMovement : KL_Script
     /// Stays true until the first collision after arriving from the Intro scene; while true in
     /// Level1, Update returns early and the player is frozen.
     /// </summary>
-    private bool womp = true;
+    private bool awaitingIntroLanding = true;
 
     #endregion
 
@@ -127,9 +127,9 @@ public class PlayerMovement : KL_Script
     {
         ParticleEmitterSetActive(Parent, "IdleLight", true);
 
-        KL_Script plrMngScr;
-        EntityGetKLScript(GetEntityByTag("PlayerManager"), out plrMngScr);
-        playerManager = (PlayerManager)plrMngScr;
+        KL_Script pManagerScript;
+        EntityGetKLScript(GetEntityByTag("PlayerManager"), out pManagerScript);
+        playerManager = (PlayerManager)pManagerScript;
     }
 
     public override void Update(float dt)
@@ -139,7 +139,7 @@ public class PlayerMovement : KL_Script
         if (inLaunch)
             return;
 
-        if (scene == "Level1" && GetPrevSceneName() == "Intro" && womp)
+        if (scene == "Level1" && GetPrevSceneName() == "Intro" && awaitingIntroLanding)
             return;
 
         #region StateMachine
@@ -403,11 +403,11 @@ public class PlayerMovement : KL_Script
         }
 
         // The first collision after coming from Intro starts the intro sequence once and clears
-        // womp, which lets Update run.
-        if(GetPrevSceneName() == "Intro" && womp)
+        // awaitingIntroLanding, which lets Update run.
+        if(GetPrevSceneName() == "Intro" && awaitingIntroLanding)
         {
             playerManager.Intro();
-            womp = false;
+            awaitingIntroLanding = false;
         }
 
         switch (otherColType)

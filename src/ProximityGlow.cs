@@ -52,9 +52,9 @@ class ProximityGlow : KL_Script
         Vec3 pos2;
         TransformGetPosition(entityB, out pos2);
 
-        float temp1 = pos1.x - pos2.x;
-        float temp2 = pos1.y - pos2.y;
-        return (float)Math.Sqrt((temp1 * temp1) + (temp2 * temp2));
+        float dx = pos1.x - pos2.x;
+        float dy = pos1.y - pos2.y;
+        return (float)Math.Sqrt((dx * dx) + (dy * dy));
     }
 
     public float Clamp(float value, float min, float max)

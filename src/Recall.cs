@@ -53,9 +53,9 @@ class Recall : KL_Script
 
     public override void LateInit()
     {
-        KL_Script plrMngScr;
-        EntityGetKLScript(GetEntityByTag("PlayerManager"), out plrMngScr);
-        playerManager = (PlayerManager)plrMngScr;
+        KL_Script pManagerScript;
+        EntityGetKLScript(GetEntityByTag("PlayerManager"), out pManagerScript);
+        playerManager = (PlayerManager)pManagerScript;
         knightPlayer = GetEntityByTag("KnightPlayer");
     }
 
@@ -65,11 +65,11 @@ class Recall : KL_Script
 
         IntPtr target = EntityGetRootParent(Parent);
 
-        // The local newrad shadows the field; this.newrad is the shrunk radius. Progress can pass
-        // 1 on the last frame, and InOutCubic still gives a value there.
-        float newrad = InOutCubicInterp(oldrad, this.newrad, fadeouttime / maxFadeOutTime);
+        // newrad is the shrunk radius. Progress can pass 1 on the last frame, and InOutCubic still
+        // gives a value there.
+        float radius = InOutCubicInterp(oldrad, newrad, fadeouttime / maxFadeOutTime);
 
-        LightSourceSetLightRadius(target, ref newrad);
+        LightSourceSetLightRadius(target, ref radius);
 
         if (fadeouttime > maxFadeOutTime)
         {
@@ -83,9 +83,9 @@ class Recall : KL_Script
 
         fadeintime += dt;
 
-        float newrad = InOutCubicInterp(this.newrad, oldrad, fadeintime / maxFadeInTime);
+        float radius = InOutCubicInterp(newrad, oldrad, fadeintime / maxFadeInTime);
 
-        LightSourceSetLightRadius(target, ref newrad);
+        LightSourceSetLightRadius(target, ref radius);
 
         if (fadeintime > maxFadeInTime)
         {
@@ -126,12 +126,6 @@ class Recall : KL_Script
         Vec3 targetpos;
 
         TransformGetPosition(target, out targetpos);
-
-        IntPtr parentptr = EntityGetRootParent(Parent);
-
-        Vec3 t;
-
-        TransformGetPosition(parentptr, out t);
 
         // Eases from the start position captured when recall began, not the current one, so moving
         // the root elsewhere has no effect.

@@ -290,15 +290,15 @@ public class SceneTransition : KL_Script
             // Sprite alpha fades at the same rate as the lights, so both reach dark together.
             lerpSigA = Lerp(currentSigA, 0, dt * (lightTransOut));
             currentSigA = lerpSigA;
-            foreach (nint signifyerPart in signiflyerParts)
+            foreach (nint signiflyerPart in signiflyerParts)
             {
                 // Each part is handled on its own, so one that fails does not stop the rest from
                 // fading.
                 try
                 {
-                    KL_Script.SpriteGetColor(signifyerPart, out Vec4 cologr);
-                    Vec4 color = new Vec4(cologr.x, cologr.y, cologr.z, currentSigA);
-                    KL_Script.SpriteSetColor(signifyerPart, ref color);
+                    KL_Script.SpriteGetColor(signiflyerPart, out Vec4 partColor);
+                    Vec4 color = new Vec4(partColor.x, partColor.y, partColor.z, currentSigA);
+                    KL_Script.SpriteSetColor(signiflyerPart, ref color);
                 }
                 catch { }
             }
@@ -337,9 +337,7 @@ public class SceneTransition : KL_Script
     public void MoveAnim(nint Entity, Vec3 EndPos, float dt)
     {
         KL_Script.TransformGetPosition(Entity, out Vec3 startPos);
-        Vec3 endPos = EndPos;
-
-        Vec3 newPos = LerpPosition(startPos, endPos, dt);
+        Vec3 newPos = LerpPosition(startPos, EndPos, dt);
 
         KL_Script.TransformSetPosition(Entity, ref newPos);
     }

@@ -8,7 +8,7 @@ class Vent : KL_Script
 {
     string tag = "";
     nint player;
-    nint myBrotherInChrist;
+    nint brotherVent;
 
     bool holdingL;
     bool holdingR;
@@ -20,7 +20,7 @@ class Vent : KL_Script
     bool moveD;
     bool moveU;
 
-    bool sussy;
+    bool venting;
 
     float currentGrav;
 
@@ -69,7 +69,7 @@ class Vent : KL_Script
             nint brother = GetEntityByTag(pair + otherSide + letter);
             if (brother != IntPtr.Zero)
             {
-                myBrotherInChrist = brother;
+                brotherVent = brother;
                 brotherTag = pair + otherSide + letter;
             }
         }
@@ -89,7 +89,7 @@ class Vent : KL_Script
 
         }
 
-        KeyCheckThing();
+        CheckKeys();
 
         if (moveL)
         {
@@ -129,33 +129,33 @@ class Vent : KL_Script
             }
             ExitUp(dt);
         }
-        if (sussy)
+        if (venting)
         {
             if (ventEnter.isDone() && !vented)
             {
                 vented = true;
                 ventEnter = SoundPlay("VentEnter", "SFX", false, 1.4f);
             }
-            Vec3 Far;
-            Vec3 Near;
+            Vec3 ventPos;
+            Vec3 brotherPos;
 
             // Phase one pulls the player toward this vent's centre. Each frame closes dt*10 of the
             // remaining gap, so the approach slows as the player nears.
             if (GetDistanceOfEntity(player, Parent) > 0.1)
             {
-                TransformGetPosition(Parent, out Far);
-                MoveAnim(player, Far, dt * ventingSpeed);
+                TransformGetPosition(Parent, out ventPos);
+                MoveAnim(player, ventPos, dt * ventingSpeed);
             }
             else
             {
                 CameraUnTarget();
                 CameraSetFollowMouse(false);
-                TransformGetPosition(myBrotherInChrist, out Near);
-                CameraLerpToPosition(Near, dt * cameraSpeed);
-                LightSourceGetIsOn(myBrotherInChrist, out bool onState);
+                TransformGetPosition(brotherVent, out brotherPos);
+                CameraLerpToPosition(brotherPos, dt * cameraSpeed);
+                LightSourceGetIsOn(brotherVent, out bool onState);
                 if (!onState)
                 {
-                    LightSourceSetIsOn(myBrotherInChrist, true);
+                    LightSourceSetIsOn(brotherVent, true);
                 }
 
                 // The player's light and the linked vent's light are crossfaded over
@@ -173,8 +173,8 @@ class Vent : KL_Script
                 broLerpedPow = Lerp(broCurrentPow, .24f, dt * 6);
                 broCurrentPow = broLerpedPow;
 
-                LightSourceSetLightRadius(myBrotherInChrist, ref broCurrentRad);
-                LightSourceSetLightPower(myBrotherInChrist, ref broCurrentPow);
+                LightSourceSetLightRadius(brotherVent, ref broCurrentRad);
+                LightSourceSetLightPower(brotherVent, ref broCurrentPow);
 
                 moveToBro -= dt;
 
@@ -191,9 +191,9 @@ class Vent : KL_Script
 
                     broCurrentRad = 0;
                     broCurrentPow = 0;
-                    LightSourceSetIsOn(myBrotherInChrist, false);
+                    LightSourceSetIsOn(brotherVent, false);
 
-                    TransformSetPosition(player, ref Near);
+                    TransformSetPosition(player, ref brotherPos);
                     ParticleEmitterSetActive(player, "IdleLight", true);
                     EntityComponentSetEnabled(player, ComponentType.eSprite, true);
                     CameraSetTarget(player);
@@ -204,28 +204,28 @@ class Vent : KL_Script
                         offset = new Vec3(-75f, 0, 0);
                         // endPos is 75 units out from the linked vent. Each Exit method stops when
                         // the player is within 5 units of it.
-                        endPos = Near + offset;
+                        endPos = brotherPos + offset;
                         moveL = true;
                     }
                     if (brotherTag.Contains("R"))
                     {
                         offset = new Vec3(75f, 0, 0);
-                        endPos = Near + offset;
+                        endPos = brotherPos + offset;
                         moveR = true;
                     }
                     if (brotherTag.Contains("D"))
                     {
                         offset = new Vec3(0, -75, 0);
-                        endPos = Near + offset;
+                        endPos = brotherPos + offset;
                         moveD = true;
                     }
                     if (brotherTag.Contains("U"))
                     {
                         offset = new Vec3(0, 75, 0);
-                        endPos = Near + offset;
+                        endPos = brotherPos + offset;
                         moveU = true;
                     }
-                    sussy = false;
+                    venting = false;
                     vented = false;
                 }
             }
@@ -233,7 +233,7 @@ class Vent : KL_Script
         }
     }
 
-    void KeyCheckThing()
+    void CheckKeys()
     {
         if (InputGetKey(Keys.SPACE))
         {
@@ -273,16 +273,16 @@ class Vent : KL_Script
     void ExitLeft(float dt)
     {
         MoveAnim(player, endPos, dt * ventingSpeed);
-        TransformGetPosition(player, out Vec3 ye);
+        TransformGetPosition(player, out Vec3 playerPos);
 
         // Ending the push-out re-enables both colliders, gravity and the player's script that
-        // SussyActions turned off.
-        if (ye.x <= (endPos.x) + 5)
+        // EnterVent turned off.
+        if (playerPos.x <= (endPos.x) + 5)
         {
             moveL = false;
             vented = false;
             ColliderSetActiveStatus(Parent, true);
-            ColliderSetActiveStatus(myBrotherInChrist, true);
+            ColliderSetActiveStatus(brotherVent, true);
             PhysicsSetGravity(player, currentGrav);
             EntityComponentSetEnabled(player, ComponentType.eScript, true);
         }
@@ -290,14 +290,14 @@ class Vent : KL_Script
     void ExitRight(float dt)
     {
         MoveAnim(player, endPos, dt * ventingSpeed);
-        TransformGetPosition(player, out Vec3 ye);
+        TransformGetPosition(player, out Vec3 playerPos);
 
-        if (ye.x >= (endPos.x) - 5)
+        if (playerPos.x >= (endPos.x) - 5)
         {
             moveR = false;
             vented = false;
             ColliderSetActiveStatus(Parent, true);
-            ColliderSetActiveStatus(myBrotherInChrist, true);
+            ColliderSetActiveStatus(brotherVent, true);
             PhysicsSetGravity(player, currentGrav);
             EntityComponentSetEnabled(player, ComponentType.eScript, true);
         }
@@ -305,14 +305,14 @@ class Vent : KL_Script
     void ExitDown(float dt)
     {
         MoveAnim(player, endPos, dt * ventingSpeed);
-        TransformGetPosition(player, out Vec3 ye);
+        TransformGetPosition(player, out Vec3 playerPos);
 
-        if (ye.y <= (endPos.y) + 5)
+        if (playerPos.y <= (endPos.y) + 5)
         {
             moveD = false;
             vented = false;
             ColliderSetActiveStatus(Parent, true);
-            ColliderSetActiveStatus(myBrotherInChrist, true);
+            ColliderSetActiveStatus(brotherVent, true);
             PhysicsSetGravity(player, currentGrav);
             EntityComponentSetEnabled(player, ComponentType.eScript, true);
         }
@@ -320,20 +320,20 @@ class Vent : KL_Script
     void ExitUp(float dt)
     {
         MoveAnim(player, endPos, dt * ventingSpeed);
-        TransformGetPosition(player, out Vec3 ye);
-        if (ye.y >= (endPos.y) - 5)
+        TransformGetPosition(player, out Vec3 playerPos);
+        if (playerPos.y >= (endPos.y) - 5)
         {
             moveU = false;
             vented = false;
             ColliderSetActiveStatus(Parent, true);
-            ColliderSetActiveStatus(myBrotherInChrist, true);
+            ColliderSetActiveStatus(brotherVent, true);
             PhysicsSetGravity(player, currentGrav);
             EntityComponentSetEnabled(player, ComponentType.eScript, true);
         }
     }
     /// <summary>
     /// The key that enters is the opposite of the vent's open side, so pressing A enters a vent
-    /// tagged R. The !sussy check stops a second entry while the player is already travelling.
+    /// tagged R. The !venting check stops a second entry while the player is already travelling.
     /// </summary>
     public void OnCollisionStay(nint other)
     {
@@ -342,30 +342,30 @@ class Vent : KL_Script
         {
             if (tag.Contains("R"))
             {
-                if (holdingL && !sussy)
+                if (holdingL && !venting)
                 {
-                    SussyActions();
+                    EnterVent();
                 }
             }
             if (tag.Contains("L"))
             {
-                if (holdingR && !sussy)
+                if (holdingR && !venting)
                 {
-                    SussyActions();
+                    EnterVent();
                 }
             }
             if (tag.Contains("U"))
             {
-                if (holdingD && !sussy)
+                if (holdingD && !venting)
                 {
-                    SussyActions();
+                    EnterVent();
                 }
             }
             if (tag.Contains("D"))
             {
-                if (holdingU && !sussy)
+                if (holdingU && !venting)
                 {
-                    SussyActions();
+                    EnterVent();
                 }
             }
 
@@ -383,9 +383,9 @@ class Vent : KL_Script
         {
             if (tag.Contains("D"))
             {
-                if (holdingU && !sussy)
+                if (holdingU && !venting)
                 {
-                    SussyActions();
+                    EnterVent();
                 }
             }
         }
@@ -395,19 +395,19 @@ class Vent : KL_Script
     /// Gravity is stored before it is set to zero so that the Exit methods can restore it. Both
     /// colliders are switched off so the player is not caught again during the trip.
     /// </summary>
-    void SussyActions()
+    void EnterVent()
     {
         ParticleEmitterSetActive(player, "IdleLight", false);
         EntityComponentSetEnabled(player, ComponentType.eSprite, false);
         ColliderSetActiveStatus(Parent, false);
-        ColliderSetActiveStatus(myBrotherInChrist, false);
+        ColliderSetActiveStatus(brotherVent, false);
         PhysicsGetGravity(player, out currentGrav);
         PhysicsSetGravity(player, 0);
         Vec3 zeroVel = new Vec3(0, 0, 0);
         PhysicsSetVelocity(player, ref zeroVel);
         EntityComponentSetEnabled(player, ComponentType.eScript, false);
         moveToBro = moveToBroTime;
-        sussy = true;
+        venting = true;
         if (tag == "V1AR") { AchievmentSet("Its_a_me"); }
         if (tag == "V1AL") { AchievmentSet("That_wasnt_so_hard"); }
     }
@@ -417,8 +417,7 @@ class Vent : KL_Script
 
         TransformGetPosition(Entity, out Vec3 StartPos);
 
-        Vec3 end = EndPos;
-        Vec3 updatedPos = LerpPosition(StartPos, end, dt);
+        Vec3 updatedPos = LerpPosition(StartPos, EndPos, dt);
 
         TransformSetPosition(Entity, ref updatedPos);
     }

@@ -153,9 +153,9 @@ ButtonListenerDelegate DestroyMainMenuConfFunc;
 
         if(beginFadeOut == false)
         {
-            LightGetGlobalPowerPrecent(out float p);
+            LightGetGlobalPowerPrecent(out float globalPower);
             // Once full power is reached the ramp stops, so Timer / 3 never pushes it beyond that.
-            if(p < 1)
+            if(globalPower < 1)
             LightSetGlobalPowerPrecent(Timer / 3f);
         }
         else

@@ -20,8 +20,8 @@ class ZalriroTest : KL_Script
 
   float stunCooldown = 3;
 
-  //for angry devil emoji
-  bool angryDevilEmoji;
+  //for ceiling contact
+  bool touchingCeiling;
   bool preStun;
   bool stun;
 
@@ -114,7 +114,7 @@ class ZalriroTest : KL_Script
       jumpTimeCounter = jumpTime;
     }
 
-    if (KL_Script.InputGetKeyDown(Keys.W) && !angryDevilEmoji)
+    if (KL_Script.InputGetKeyDown(Keys.W) && !touchingCeiling)
     {
       isJumping = true;
       jumpTimeCounter = jumpTime;
@@ -199,8 +199,7 @@ class ZalriroTest : KL_Script
 
         Vec3 playerPos;
         KL_Script.TransformGetPosition(Parent, out playerPos);
-        Vec3 pos = playerPos;
-        KL_Script.TransformSetPosition(testLight, ref pos);
+        KL_Script.TransformSetPosition(testLight, ref playerPos);
 
         stunExists = true;
       }
@@ -262,7 +261,7 @@ class ZalriroTest : KL_Script
     if (section == Section.eTop)
     {
       isJumping = false;
-      angryDevilEmoji = true;
+      touchingCeiling = true;
     }
   }
 
@@ -272,7 +271,7 @@ class ZalriroTest : KL_Script
     KL_Script.DynamicColliderGetCollisionInfo(Parent, other, out section);
 
     if (section == Section.eTop)
-      angryDevilEmoji = true;
+      touchingCeiling = true;
   }
 
   public void OnCollisionExit(IntPtr other)
@@ -288,7 +287,7 @@ class ZalriroTest : KL_Script
 
     if (section == Section.eTop)
     {
-      angryDevilEmoji = false;
+      touchingCeiling = false;
     }
   }
 
@@ -307,8 +306,7 @@ class ZalriroTest : KL_Script
     KL_Script.TransformSetScale(PopUp[0], ref popUpScale);
     // Layers 10000, 10001 and 10002 draw the background, then the foreground, then the text on
     // top.
-    int layerNum = RenderLayer;
-    KL_Script.SpriteSetLayer(PopUp[0], ref layerNum);
+    KL_Script.SpriteSetLayer(PopUp[0], ref RenderLayer);
 
     //FG
     PopUp[1] = KL_Script.CreateEntity("TooltipFG", "DeathPopUp");
@@ -324,21 +322,21 @@ class ZalriroTest : KL_Script
     //Game Over Text
     PopUp[2] = KL_Script.CreateEntity("TooltipText", "DeathPopUp");
 
-    Vec3 text1 = new Vec3(0, 150, 1);
-    text1 = AddVecThrees(text1, InstPos);
-    KL_Script.TransformSetPosition(PopUp[2], ref text1);
-    int layerR2 = RenderLayer + 2;
-    KL_Script.SpriteSetLayer(PopUp[2], ref layerR2);
+    Vec3 titlePos = new Vec3(0, 150, 1);
+    titlePos = AddVecThrees(titlePos, InstPos);
+    KL_Script.TransformSetPosition(PopUp[2], ref titlePos);
+    int titleLayer = RenderLayer + 2;
+    KL_Script.SpriteSetLayer(PopUp[2], ref titleLayer);
     KL_Script.TextSetText(PopUp[2], "YOU DIED", 160);
 
     //GameOverRetry
     PopUp[3] = KL_Script.CreateEntity("TooltipText", "DeathPopUp");
 
-    Vec3 text = new Vec3(0, -150, 1);
-    text = AddVecThrees(text, InstPos);
-    KL_Script.TransformSetPosition(PopUp[3], ref text);
-    int layerR = RenderLayer + 2;
-    KL_Script.SpriteSetLayer(PopUp[3], ref layerR);
+    Vec3 hintPos = new Vec3(0, -150, 1);
+    hintPos = AddVecThrees(hintPos, InstPos);
+    KL_Script.TransformSetPosition(PopUp[3], ref hintPos);
+    int hintLayer = RenderLayer + 2;
+    KL_Script.SpriteSetLayer(PopUp[3], ref hintLayer);
     KL_Script.TextSetText(PopUp[3], "Left-click to respawn on your last checkpoint", 40);
 
     // The time scale is saved before pausing so DestroyPopUp and Exit can restore it.

@@ -107,7 +107,7 @@ namespace KLEngine
         public static bool EntityHasComponent(IntPtr entity, ComponentType type) { return E(entity).Has(type); }
         public static void EntityGetTag(IntPtr entity, ref string tag) { tag = E(entity).Tag; }
         public static void EntitySetTag(IntPtr entity, string tag) { E(entity).Tag = tag; }
-        public static void EntityGetKLScript(IntPtr entity, ref KL_Script klscipt) { klscipt = E(entity).Script; }
+        public static void EntityGetKLScript(IntPtr entity, ref KL_Script klscript) { klscript = E(entity).Script; }
 
         // ---- transform ----
         public static void TransformGetPosition(IntPtr parent, ref Vec3 pos) { pos = E(parent).Position; }

@@ -113,8 +113,7 @@ class LaunchUnlock : KL_Script
         Vec3 pos2 = new Vec3(0, 200, 1);
         pos2 += thisPos;
         TransformSetPosition(Tooltip[2], ref pos2);
-        float rot2 = 0;
-        TransformSetRotation(Tooltip[2], rot2);
+        TransformSetRotation(Tooltip[2], 0);
         int layer2 = RenderLayer + 3;
         SpriteSetLayer(Tooltip[2], ref layer2);
         TextSetText(Tooltip[2], TextA, TooltipTextSize);
@@ -123,8 +122,7 @@ class LaunchUnlock : KL_Script
         Vec3 pos3 = new Vec3(0, 160, 1);
         pos3 += thisPos;
         TransformSetPosition(Tooltip[3], ref pos3);
-        float rot3 = 0;
-        TransformSetRotation(Tooltip[3], rot3);
+        TransformSetRotation(Tooltip[3], 0);
         int layer3 = RenderLayer + 3;
         SpriteSetLayer(Tooltip[3], ref layer3);
         TextSetText(Tooltip[3], TextB, TooltipTextSize);
@@ -133,8 +131,7 @@ class LaunchUnlock : KL_Script
         Vec3 pos4 = new Vec3(0, 120, 1);
         pos4 += thisPos;
         TransformSetPosition(Tooltip[4], ref pos4);
-        float rot4 = 0;
-        TransformSetRotation(Tooltip[4], rot4);
+        TransformSetRotation(Tooltip[4], 0);
         int layer4 = RenderLayer + 3;
         SpriteSetLayer(Tooltip[4], ref layer4);
         TextSetText(Tooltip[4], TextC, TooltipTextSize);
@@ -144,8 +141,7 @@ class LaunchUnlock : KL_Script
         Vec3 pos5 = new Vec3(0, 80, 1);
         pos5 += thisPos;
         TransformSetPosition(Tooltip[5], ref pos5);
-        float rot5 = 0;
-        TransformSetRotation(Tooltip[5], rot5);
+        TransformSetRotation(Tooltip[5], 0);
         int layer5 = RenderLayer + 3;
         SpriteSetLayer(Tooltip[5], ref layer5);
         TextSetText(Tooltip[5], TextD, TooltipTextSize);
@@ -154,8 +150,7 @@ class LaunchUnlock : KL_Script
         Vec3 pos6 = new Vec3(225, 70, 1);
         pos6 += thisPos;
         TransformSetPosition(Tooltip[6], ref pos6);
-        float rot6 = 0;
-        TransformSetRotation(Tooltip[6], rot6);
+        TransformSetRotation(Tooltip[6], 0);
         int layer6 = RenderLayer + 3;
         SpriteSetLayer(Tooltip[6], ref layer6);
         TextSetText(Tooltip[6], "W", 20);

@@ -221,11 +221,11 @@ partial class MainMenuManager : KL_Script
         // The main-menu buttons start inactive and stay unclickable until ActivateMMButtons runs.
         DeactivateMMButtons();
 
-        PlayFunc =  (StartMenu);
+        PlayFunc = StartMenu;
         KL_Script.ButtonAddListener(PlayButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(PlayFunc));
 
         PlayReturnButton = KL_Script.GetEntityByTag("PlayReturnButton");
-        PlayReturnFunc =  (MainMenu);
+        PlayReturnFunc = MainMenu;
         KL_Script.ButtonAddListener(PlayReturnButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(PlayReturnFunc));
 
         KnightFallSprite = KL_Script.GetEntityByTag("KnightFallSprite");
@@ -236,7 +236,7 @@ partial class MainMenuManager : KL_Script
         KL_Script.SpriteSetFlip(KnightFallSprite, ref KnightFallSpriteFlip);
 
         SaveFileReturnButton = KL_Script.GetEntityByTag("SaveFileReturnButton");
-        SaveFileReturnFunc =  (StartMenu);
+        SaveFileReturnFunc = StartMenu;
         KL_Script.ButtonAddListener(SaveFileReturnButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(SaveFileReturnFunc));
 
         // All three slot buttons get the same scale value, passed by ref.
@@ -271,11 +271,11 @@ partial class MainMenuManager : KL_Script
             KL_Script.SpriteSetColor(SaveFileLabel3, ref EmptyColor);
         }
 
-        SaveFileFunc1 =  (SaveFile1);
+        SaveFileFunc1 = SaveFile1;
         KL_Script.ButtonAddListener(SaveFileButton1, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(SaveFileFunc1));
-        SaveFileFunc2 =  (SaveFile2);
+        SaveFileFunc2 = SaveFile2;
         KL_Script.ButtonAddListener(SaveFileButton2, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(SaveFileFunc2));
-        SaveFileFunc3 =  (SaveFile3);
+        SaveFileFunc3 = SaveFile3;
         KL_Script.ButtonAddListener(SaveFileButton3, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(SaveFileFunc3));
 
         SaveFileInfoLabel = KL_Script.GetEntityByTag("SaveFileInfoLabel");
@@ -288,7 +288,7 @@ partial class MainMenuManager : KL_Script
         CollectibleText = KL_Script.GetEntityByTag("CollectibleText");
 
         DeleteButton = KL_Script.GetEntityByTag("DeleteButton");
-        DeleteConfFunc =  (InstantiateDeleteConfirmation);
+        DeleteConfFunc = InstantiateDeleteConfirmation;
         KL_Script.ButtonAddListener(DeleteButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(DeleteConfFunc));
 
         SigniflyerIcon = KL_Script.GetEntityByArchetype("SigniflyerIcon");
@@ -303,7 +303,7 @@ partial class MainMenuManager : KL_Script
         StartButton = KL_Script.GetEntityByTag("StartButton");
         Vec3 StartButtonScale = new Vec3(10.75f, 3.75f, 0f);
         KL_Script.TransformSetScale(StartButton, ref StartButtonScale);
-        StartFunc =  (Start);
+        StartFunc = Start;
         KL_Script.ButtonAddListener(StartButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(StartFunc));
 
         StartButtonBG = KL_Script.GetEntityByTag("StartButtonBG");
@@ -313,15 +313,15 @@ partial class MainMenuManager : KL_Script
         Vec3 StartButtonFGScale = new Vec3(10f, 3f, 0f);
         KL_Script.TransformSetScale(StartButtonFG, ref StartButtonFGScale);
 
-        OptionsFunc =  (OptionsMenu);
+        OptionsFunc = OptionsMenu;
         KL_Script.ButtonAddListener(OptionsButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(OptionsFunc));
 
         OMReturnButton = KL_Script.GetEntityByTag("OMReturnButton");
-        OMReturnFunc =  (MainMenu);
+        OMReturnFunc = MainMenu;
         KL_Script.ButtonAddListener(OMReturnButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(OMReturnFunc));
 
         OMFullscreenToggle = KL_Script.GetEntityByTag("OMFullscreenToggle");
-        OMFullscreenFunc =  (Toggle);
+        OMFullscreenFunc = Toggle;
         KL_Script.ButtonAddListener(OMFullscreenToggle, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(OMFullscreenFunc));
         // The label follows IsFullscreen. Toggle keeps the two in step afterwards.
         string fullscreen = "";
@@ -338,7 +338,7 @@ partial class MainMenuManager : KL_Script
         Vec3 SliderScale = new Vec3(10f, 0.25f, 0f);
 
         OMSpeedrunToggle = KL_Script.GetEntityByTag("OMSpeedrunToggle");
-        OMSpeedrunFunc =  (SRToggle);
+        OMSpeedrunFunc = SRToggle;
         KL_Script.ButtonAddListener(OMSpeedrunToggle, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(OMSpeedrunFunc));
         string speedrun = "";
         // Speedrun is an int flag: 1 means on, and any other value shows as off.
@@ -360,7 +360,7 @@ partial class MainMenuManager : KL_Script
         // The slider starts at the current master volume so that opening the options does not
         // change the sound.
         KL_Script.SliderSetValue(OMMasterSlider, KL_Script.SoundGetVolume());
-        MasterVolumeFunc =  (MasterVolume);
+        MasterVolumeFunc = MasterVolume;
         KL_Script.SliderAddListener(OMMasterSlider, Marshal.GetFunctionPointerForDelegate<SliderListenerDelegate>(MasterVolumeFunc));
         OMMasterSliderBG = KL_Script.GetEntityByTag("OMMasterSliderBG");
         KL_Script.TransformSetScale(OMMasterSliderBG, ref SliderScale);
@@ -373,7 +373,7 @@ partial class MainMenuManager : KL_Script
         Vec3 BGMSliderPos = new Vec3(50f, 2875f, 0f);
         KL_Script.TransformSetPosition(OMBGMSlider, ref BGMSliderPos);
         KL_Script.SliderSetValue(OMBGMSlider, KL_Script.SoundGroupGetVolume("BGM"));
-        BGMVolumeFunc =  (BGMVolume);
+        BGMVolumeFunc = BGMVolume;
         KL_Script.SliderAddListener(OMBGMSlider, Marshal.GetFunctionPointerForDelegate<SliderListenerDelegate>(BGMVolumeFunc));
         OMBGMSliderBG = KL_Script.GetEntityByTag("OMBGMSliderBG");
         KL_Script.TransformSetScale(OMBGMSliderBG, ref SliderScale);
@@ -387,7 +387,7 @@ partial class MainMenuManager : KL_Script
         Vec3 SFXSliderPos = new Vec3(50f, 2750f, 0f);
         KL_Script.TransformSetPosition(OMSFXSlider, ref SFXSliderPos);
         KL_Script.SliderSetValue(OMSFXSlider, KL_Script.SoundGroupGetVolume("SFX"));
-        SFXVolumeFunc =  (SFXVolume);
+        SFXVolumeFunc = SFXVolume;
         KL_Script.SliderAddListener(OMSFXSlider, Marshal.GetFunctionPointerForDelegate<SliderListenerDelegate>(SFXVolumeFunc));
         OMSFXSliderBG = KL_Script.GetEntityByTag("OMSFXSliderBG");
         KL_Script.TransformSetScale(OMSFXSliderBG, ref SliderScale);
@@ -398,11 +398,11 @@ partial class MainMenuManager : KL_Script
 
         CMReturnButton = KL_Script.GetEntityByTag("CMReturnButton");
         // Returning from controls goes back to the options screen, not the main menu.
-        CMReturnFunc =  (OptionsMenu);
+        CMReturnFunc = OptionsMenu;
         KL_Script.ButtonAddListener(CMReturnButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(CMReturnFunc));
 
         OMControlsButton = KL_Script.GetEntityByTag("OMControlsButton");
-        OMControlsFunc =  (ControlsMenu);
+        OMControlsFunc = ControlsMenu;
         KL_Script.ButtonAddListener(OMControlsButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(OMControlsFunc));
 
         // The handle fields are still zero at this point, so each list starts as one zero slot per
@@ -414,7 +414,7 @@ partial class MainMenuManager : KL_Script
         QuitConf.Add(QuitLabelB);
         QuitConf.Add(QuitYesButton);
         QuitConf.Add(QuitNoButton);
-        QuitConfFunc =  (InstantiateQuitConfirmation);
+        QuitConfFunc = InstantiateQuitConfirmation;
         KL_Script.ButtonAddListener(QuitButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(QuitConfFunc));
 
         DeleteConf.Add(DeleteConfBG);
@@ -441,7 +441,7 @@ partial class MainMenuManager : KL_Script
 
         KL_Script.EntityComponentSetEnabled(KnightSpriteB, ComponentType.eSprite, false);
 
-        CreditsFunc =  (Credits);
+        CreditsFunc = Credits;
         KL_Script.ButtonAddListener(CreditsButton, Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(CreditsFunc));
     }
 
@@ -723,8 +723,7 @@ partial class MainMenuManager : KL_Script
             KL_Script.TransformSetPosition(QuitConf[2], ref QuitLabelAPos);
             Vec3 QuitLabelAScale = new Vec3(1.5f, 1.5f, 1);
             KL_Script.TransformSetScale(QuitConf[2], ref QuitLabelAScale);
-            float zero = 0f;
-            KL_Script.TransformSetRotation(QuitConf[2], zero);
+            KL_Script.TransformSetRotation(QuitConf[2], 0f);
             int QuitLabelALayer = RenderLayer + 6;
             KL_Script.SpriteSetLayer(QuitConf[2], ref QuitLabelALayer);
             KL_Script.TextSetText(QuitConf[2], "Are you sure you", SubSubtitleFontSize);
@@ -734,8 +733,7 @@ partial class MainMenuManager : KL_Script
             KL_Script.TransformSetPosition(QuitConf[3], ref QuitLabelBPos);
             Vec3 QuitLabelBScale = new Vec3(1.5f, 1.5f, 1);
             KL_Script.TransformSetScale(QuitConf[3], ref QuitLabelBScale);
-            float zero1 = 0f;
-            KL_Script.TransformSetRotation(QuitConf[3], zero1);
+            KL_Script.TransformSetRotation(QuitConf[3], 0f);
             int QuitLabelBLayer = RenderLayer + 6;
             KL_Script.SpriteSetLayer(QuitConf[3], ref QuitLabelBLayer);
             KL_Script.TextSetText(QuitConf[3], "want to quit?", SubSubtitleFontSize);
@@ -749,7 +747,7 @@ partial class MainMenuManager : KL_Script
             KL_Script.SpriteSetLayer(QuitConf[4], ref QuitYesLayer);
             KL_Script.TextSetText(QuitConf[4], "YES", SubtitleFontSize);
             // QuitFunc is held in a field so the native listener's pointer stays valid.
-            QuitFunc =  (QuitGame);
+            QuitFunc = QuitGame;
             KL_Script.ButtonAddListener(QuitConf[4], Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(QuitFunc));
 
 
@@ -761,7 +759,7 @@ partial class MainMenuManager : KL_Script
             int QuitNoLayer = RenderLayer + 6;
             KL_Script.SpriteSetLayer(QuitConf[5], ref QuitNoLayer);
             KL_Script.TextSetText(QuitConf[5], "NO", SubtitleFontSize);
-            DestroyQuitConfFunc =  (DestroyConfirmations);
+            DestroyQuitConfFunc = DestroyConfirmations;
             KL_Script.ButtonAddListener(QuitConf[5], Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(DestroyQuitConfFunc));
         }
     }
@@ -943,8 +941,7 @@ partial class MainMenuManager : KL_Script
             KL_Script.TransformSetPosition(DeleteConf[2], ref DeleteLabelAPos);
             Vec3 DeleteLabelAScale = new Vec3(1.5f, 1.5f, 1);
             KL_Script.TransformSetScale(DeleteConf[2], ref DeleteLabelAScale);
-            float zero = 0f;
-            KL_Script.TransformSetRotation(DeleteConf[2], zero);
+            KL_Script.TransformSetRotation(DeleteConf[2], 0f);
             int DeleteLabelALayer = RenderLayer + 6;
             KL_Script.SpriteSetLayer(DeleteConf[2], ref DeleteLabelALayer);
             KL_Script.TextSetText(DeleteConf[2], "Are you sure you want", SubSubtitleFontSize);
@@ -954,8 +951,7 @@ partial class MainMenuManager : KL_Script
             KL_Script.TransformSetPosition(DeleteConf[3], ref DeleteLabelBPos);
             Vec3 DeleteLabelBScale = new Vec3(1.5f, 1.5f, 1);
             KL_Script.TransformSetScale(DeleteConf[3], ref DeleteLabelBScale);
-            float zero1 = 0f;
-            KL_Script.TransformSetRotation(DeleteConf[3], zero1);
+            KL_Script.TransformSetRotation(DeleteConf[3], 0f);
             int DeleteLabelBLayer = RenderLayer + 6;
             KL_Script.SpriteSetLayer(DeleteConf[3], ref DeleteLabelBLayer);
             KL_Script.TextSetText(DeleteConf[3], "to delete this save file?", SubSubtitleFontSize);
@@ -965,8 +961,7 @@ partial class MainMenuManager : KL_Script
             KL_Script.TransformSetPosition(DeleteConf[4], ref DeleteLabelCPos);
             Vec3 DeleteLabelCScale = new Vec3(1.5f, 1.5f, 1);
             KL_Script.TransformSetScale(DeleteConf[4], ref DeleteLabelCScale);
-            float zero2 = 0f;
-            KL_Script.TransformSetRotation(DeleteConf[4], zero2);
+            KL_Script.TransformSetRotation(DeleteConf[4], 0f);
             int DeleteLabelCLayer = RenderLayer + 6;
             KL_Script.SpriteSetLayer(DeleteConf[4], ref DeleteLabelCLayer);
             // The YES handler deletes the save and then reloads this scene.
@@ -980,7 +975,7 @@ partial class MainMenuManager : KL_Script
             int DeleteYesLayer = RenderLayer + 6;
             KL_Script.SpriteSetLayer(DeleteConf[5], ref DeleteYesLayer);
             KL_Script.TextSetText(DeleteConf[5], "YES", SubtitleFontSize);
-            DeleteFunc =  (Delete);
+            DeleteFunc = Delete;
             KL_Script.ButtonAddListener(DeleteConf[5], Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(DeleteFunc));
 
             DeleteConf[6] = KL_Script.CreateEntity("Button", "Pause Menu");
@@ -991,7 +986,7 @@ partial class MainMenuManager : KL_Script
             int DeleteNoLayer = RenderLayer + 6;
             KL_Script.SpriteSetLayer(DeleteConf[6], ref DeleteNoLayer);
             KL_Script.TextSetText(DeleteConf[6], "NO", SubtitleFontSize);
-            DestroyDeleteConfFunc =  (DestroyConfirmations);
+            DestroyDeleteConfFunc = DestroyConfirmations;
             KL_Script.ButtonAddListener(DeleteConf[6], Marshal.GetFunctionPointerForDelegate<ButtonListenerDelegate>(DestroyDeleteConfFunc));
         }
     }

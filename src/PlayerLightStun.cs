@@ -113,10 +113,9 @@ class PlayerLightStun : KL_Script
                 {
                     EntitySetTag(stunLight, "stun2");
                 }
-                Vec3 p;
-                TransformGetPosition(player, out p);
-                Vec3 copyp = p;
-                TransformSetPosition(stunLight, ref copyp);
+                Vec3 playerPos;
+                TransformGetPosition(player, out playerPos);
+                TransformSetPosition(stunLight, ref playerPos);
                 
                 stunExists = true;
             }

@@ -318,21 +318,17 @@ public class Signiflyer : KL_Script
     {
         TransformGetPosition(entityA, out Vec3 posA);
 
-        Vec3 posB = pos;
-
         // Distance in the XY plane only; z is ignored.
-        return (float)Math.Sqrt(Math.Pow(posA.x - posB.x, 2) + Math.Pow(posA.y - posB.y, 2));
+        return (float)Math.Sqrt(Math.Pow(posA.x - pos.x, 2) + Math.Pow(posA.y - pos.y, 2));
     }
 
     public void MoveAnim(IntPtr Entity, Vec3 EndPos, float dt)
     {
         TransformGetPosition(Entity, out Vec3 startPos);
 
-        Vec3 endPos = EndPos;
-
         // Here dt is used as the lerp fraction. With a 60 fps frame and the 0.5 factor, about 0.8%
         // of the gap is closed per frame.
-        Vec3 currentPos = LerpVec3(startPos, endPos, dt);
+        Vec3 currentPos = LerpVec3(startPos, EndPos, dt);
 
         TransformSetPosition(Entity, ref currentPos);
     }

@@ -211,8 +211,7 @@ class TooltipSign : KL_Script
         Vec3 pos2 = new Vec3(0, 200, 1);
         pos2 = AddVecThrees(pos2, thisPos);
         TransformSetPosition(Tooltip[2], ref pos2);
-        float rot2 = 0;
-        TransformSetRotation(Tooltip[2], rot2);
+        TransformSetRotation(Tooltip[2], 0);
         int RL2 = RenderLayer + 3;
         SpriteSetLayer(Tooltip[2], ref RL2);
         TextSetText(Tooltip[2], TextA, TooltipTextSize);
@@ -221,8 +220,7 @@ class TooltipSign : KL_Script
         Vec3 pos3 = new Vec3(0, 160, 1);
         pos3 = AddVecThrees(pos3, thisPos);
         TransformSetPosition(Tooltip[3], ref pos3);
-        float rot3 = 0;
-        TransformSetRotation(Tooltip[3], rot3);
+        TransformSetRotation(Tooltip[3], 0);
         int RL3 = RenderLayer + 3;
         SpriteSetLayer(Tooltip[3], ref RL3);
         TextSetText(Tooltip[3], TextB, TooltipTextSize);
@@ -231,8 +229,7 @@ class TooltipSign : KL_Script
         Vec3 pos4 = new Vec3(0, 120, 1);
         pos4 = AddVecThrees(pos4, thisPos);
         TransformSetPosition(Tooltip[4], ref pos4);
-        float rot4 = 0;
-        TransformSetRotation(Tooltip[4], rot4);
+        TransformSetRotation(Tooltip[4], 0);
         int RL4 = RenderLayer + 3;
         SpriteSetLayer(Tooltip[4], ref RL4);
         TextSetText(Tooltip[4], TextC, TooltipTextSize);
@@ -241,8 +238,7 @@ class TooltipSign : KL_Script
         Vec3 pos5 = new Vec3(0, 80, 1);
         pos5 = AddVecThrees(pos5, thisPos);
         TransformSetPosition(Tooltip[5], ref pos5);
-        float rot5 = 0;
-        TransformSetRotation(Tooltip[5], rot5);
+        TransformSetRotation(Tooltip[5], 0);
         int RL5 = RenderLayer + 3;
         SpriteSetLayer(Tooltip[5], ref RL5);
         TextSetText(Tooltip[5], TextD, TooltipTextSize);
@@ -251,8 +247,7 @@ class TooltipSign : KL_Script
         Vec3 pos6 = new Vec3(225, 70, 1);
         pos6 = AddVecThrees(pos6, thisPos);
         TransformSetPosition(Tooltip[6], ref pos6);
-        float rot6 = 0;
-        TransformSetRotation(Tooltip[6], rot6);
+        TransformSetRotation(Tooltip[6], 0);
         int RL6 = RenderLayer + 3;
         SpriteSetLayer(Tooltip[6], ref RL6);
         // Prompt in the lower right of the panel, forced to white.
